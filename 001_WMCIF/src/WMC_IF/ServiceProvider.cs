@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Telsarel.Interface.WMC.Framework
+namespace Telsarel.Interface.WMC.Infrastructure
 {
 	/// <summary>
 	/// The ServiceProvider contains all services of WMC-UI and the add-on interface.

@@ -3,8 +3,9 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
-using Telsarel.Interface.WMC.Framework;
-using Telsarel.Interface.WMC.Notifier;
+using Telsarel.Interface.WMC.Infrastructure;
+using Telsarel.Interface.WMC.Infrastructure.Configuration;
+using Telsarel.Interface.WMC.Infrastructure.Logging;
 using Telsarel.Interface.WMC.Validator;
 
 namespace Telsarel.Interface.WMC.Configuration
@@ -76,7 +77,7 @@ namespace Telsarel.Interface.WMC.Configuration
                 var localConfig = new LocalConfig { ImportBridges = true, ImportMarkers = true };
                 if (WriteLocalConfig(localConfig))
                 {
-                    ReadLocalConfig();
+                    return ReadLocalConfig();
                 }
                 XmlValidationData.Add(XmlValidationMessage.MessageType.Error, $"File does not exist {_pathToLocalConfig}.");
                 return null;

@@ -1,4 +1,4 @@
-namespace Telsarel.Interface.WMC.Localization.Resources {
+namespace Telsarel.Interface.WMC.Presentation.Resources {
     using System;
     
     
@@ -694,6 +694,36 @@ namespace Telsarel.Interface.WMC.Localization.Resources {
         public static string UserNeedsToFix3D {
             get {
                 return ResourceManager.GetString("UserNeedsToFix3D", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A new version of the Galvitec Configurator Interface is available.
+        ///Installed version: {0}
+        ///New version: {1}
+        ///Do you want to install it now?.
+        /// </summary>
+        public static string Message_UpdateAvailable {
+            get {
+                return ResourceManager.GetString("Message_UpdateAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to CAE Roundtrip.
+        /// </summary>
+        public static string SubMenu_roundtripAction {
+            get {
+                return ResourceManager.GetString("SubMenu_roundtripAction", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Place 3D Terminal Accessories.
+        /// </summary>
+        public static string SubMenu_placeAccessoriesAction {
+            get {
+                return ResourceManager.GetString("SubMenu_placeAccessoriesAction", resourceCulture);
             }
         }
     }

@@ -1,6 +1,7 @@
-using Telsarel.Interface.WMC.Framework;
+using Telsarel.Interface.WMC.Configuration;
+using Telsarel.Interface.WMC.Infrastructure;
 
-namespace Telsarel.Interface.WMC.Configuration
+namespace Telsarel.Interface.WMC.Infrastructure.Configuration
 {
 	public interface IConfigManager : IService
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Telsarel.Interface.WMC.Notifier
+namespace Telsarel.Interface.WMC.Infrastructure.Logging
 {
     public enum NotificationType
     {
@@ -16,7 +16,7 @@ namespace Telsarel.Interface.WMC.Notifier
     /// <summary>
     /// defines the usage of notification and logging
     /// </summary>
-    public interface INotifier : Telsarel.Interface.WMC.Framework.IService
+    public interface INotifier : Telsarel.Interface.WMC.Infrastructure.IService
     {
         /// <summary>
         /// gets or sets a value whether the log messages are be written

@@ -9,7 +9,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
-namespace Telsarel.Interface.WMC.Notifier
+namespace Telsarel.Interface.WMC.Infrastructure.Logging
 {
     public class Notifier : INotifier
     {

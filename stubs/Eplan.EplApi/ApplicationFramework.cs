@@ -1,0 +1,148 @@
+// Stand-in of EPLAN's Eplan.EplApi.ApplicationFramework (the host's add-in, action, event and settings API).
+// Plain in-memory objects: only the members that the add-in calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Eplan.EplApi.ApplicationFramework
+{
+    public interface IEplAddIn
+    {
+        bool OnRegister(ref bool bLoadOnStart);
+        bool OnUnregister();
+        bool OnInit();
+        bool OnInitGui();
+        bool OnExit();
+    }
+
+    public interface IEplAction
+    {
+        bool OnRegister(ref string Name, ref int Ordinal);
+        bool Execute(ActionCallingContext oActionCallingContext);
+        void GetActionProperties(ref ActionProperties actionProperties);
+    }
+
+    public class ActionProperties
+    {
+    }
+
+    public class ActionCallingContext
+    {
+        private readonly Dictionary<string, string> _parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, object> _contextParameters = new Dictionary<string, object>();
+
+        public void AddParameter(string name, string value) { _parameters[name] = value; }
+
+        public bool GetParameter(string name, ref string value)
+        {
+            if (!_parameters.TryGetValue(name, out var found)) return false;
+            value = found;
+            return true;
+        }
+
+        public string[] GetParameters() => _parameters.Keys.ToArray();
+
+        public void SetContextParameter(string name, object value) { _contextParameters[name] = value; }
+
+        public object GetContextParameter(string name) => _contextParameters.TryGetValue(name, out var value) ? value : null;
+    }
+
+    public interface IEventParameter
+    {
+    }
+
+    public class EventParameterString : IEventParameter
+    {
+        public string String { get; set; }
+    }
+
+    public delegate void EplanEventHandler(IEventParameter iEventParameter);
+
+    /// <summary>Subscribes to a named EPLAN event; the host fires it with <see cref="Fire"/>.</summary>
+    public class EventHandler
+    {
+        private static readonly List<EventHandler> Handlers = new List<EventHandler>();
+
+        public EventHandler(string eventName)
+        {
+            SetEvent(eventName);
+        }
+
+        public string EventName { get; private set; }
+
+        public event EplanEventHandler EplanEvent;
+
+        public void SetEvent(string eventName)
+        {
+            EventName = eventName;
+            lock (Handlers) Handlers.Add(this);
+        }
+
+        public static void Fire(string eventName, IEventParameter parameter = null)
+        {
+            List<EventHandler> handlers;
+            lock (Handlers) handlers = Handlers.Where(h => h.EventName == eventName).ToList();
+            foreach (var handler in handlers) handler.EplanEvent?.Invoke(parameter);
+        }
+    }
+
+    /// <summary>EPLAN's settings, kept in memory for the session.</summary>
+    public class Settings
+    {
+        private static readonly Dictionary<string, List<string>> Values = new Dictionary<string, List<string>>();
+
+        public bool ExistSetting(string name) { lock (Values) return Values.ContainsKey(name); }
+
+        public int GetCountOfDefaultValues(string name) { lock (Values) return Values.TryGetValue(name, out var v) ? v.Count : 0; }
+
+        public string GetStringSetting(string name, int index)
+        {
+            lock (Values) return Values.TryGetValue(name, out var v) && index < v.Count ? v[index] : string.Empty;
+        }
+
+        public bool GetBoolSetting(string name, int index) => bool.TryParse(GetStringSetting(name, index), out var b) && b;
+
+        public int GetNumericSetting(string name, int index) => int.TryParse(GetStringSetting(name, index), out var i) ? i : 0;
+
+        public void SetStringSetting(string name, string value, int index)
+        {
+            lock (Values)
+            {
+                if (!Values.TryGetValue(name, out var v)) Values[name] = v = new List<string>();
+                while (v.Count <= index) v.Add(string.Empty);
+                v[index] = value;
+            }
+        }
+
+        public void SetBoolSetting(string name, bool value, int index) => SetStringSetting(name, value.ToString(), index);
+
+        public void SetNumericSetting(string name, int value, int index) => SetStringSetting(name, value.ToString(), index);
+    }
+
+    /// <summary>Runs registered actions by name (the host registers them).</summary>
+    public class CommandLineInterpreter
+    {
+        private static readonly Dictionary<string, Func<ActionCallingContext, bool>> Actions =
+            new Dictionary<string, Func<ActionCallingContext, bool>>(StringComparer.OrdinalIgnoreCase);
+
+        public CommandLineInterpreter() { }
+
+        public CommandLineInterpreter(bool bShowProgress) { }
+
+        public static void Register(string name, Func<ActionCallingContext, bool> action) { lock (Actions) Actions[name] = action; }
+
+        public static IEnumerable<string> RegisteredActions { get { lock (Actions) return Actions.Keys.ToList(); } }
+
+        public bool Execute(string strAction) => Execute(strAction, new ActionCallingContext());
+
+        public bool Execute(string strAction, ActionCallingContext oContext)
+        {
+            Func<ActionCallingContext, bool> action;
+            lock (Actions)
+            {
+                if (!Actions.TryGetValue(strAction, out action)) return false;
+            }
+            return action(oContext);
+        }
+    }
+}

@@ -1,0 +1,104 @@
+// Stand-in of the EPLAN host program: loads the add-in assembly, registers it and its actions by reflection,
+// calls the add-in and fires the events in EPLAN's order, runs an action and ends the session.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Eplan.EplApi.ApplicationFramework;
+using Eplan.EplApi.Gui;
+
+namespace Eplan.HostRunner
+{
+    public class EplanHost
+    {
+        public const string AddInSetting = "STATION.AF.ApiModules.GalvitecConfiguratorInterface";
+
+        private readonly TextWriter _out;
+        private readonly List<IEplAddIn> _addIns = new List<IEplAddIn>();
+
+        public EplanHost(TextWriter output)
+        {
+            _out = output;
+        }
+
+        public Dictionary<string, IEplAction> Actions { get; } = new Dictionary<string, IEplAction>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Registers and loads the add-in assembly, then starts it as EPLAN does.</summary>
+        public void Start(string addInPath)
+        {
+            addInPath = Path.GetFullPath(addInPath);
+            new Settings().SetStringSetting(AddInSetting, addInPath, 0);
+            var assembly = Assembly.LoadFrom(addInPath);
+            var types = assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract).ToList();
+
+            foreach (var type in types.Where(t => typeof(IEplAddIn).IsAssignableFrom(t)))
+            {
+                var addIn = (IEplAddIn)Activator.CreateInstance(type);
+                var loadOnStart = false;
+                addIn.OnRegister(ref loadOnStart);
+                _addIns.Add(addIn);
+            }
+
+            foreach (var addIn in _addIns) addIn.OnInit();
+
+            foreach (var type in types.Where(t => typeof(IEplAction).IsAssignableFrom(t)))
+            {
+                var action = (IEplAction)Activator.CreateInstance(type);
+                string name = null;
+                var ordinal = 0;
+                if (!action.OnRegister(ref name, ref ordinal) || string.IsNullOrEmpty(name)) continue;
+                Actions[name] = action;
+                CommandLineInterpreter.Register(name, action.Execute);
+            }
+
+            foreach (var addIn in _addIns) addIn.OnInitGui();
+            Eplan.EplApi.ApplicationFramework.EventHandler.Fire("Eplan.EplApi.OnMainStart");
+        }
+
+        /// <summary>Runs an action by name with Name=Value parameters.</summary>
+        public bool Run(string actionName, IEnumerable<string> parameters)
+        {
+            var context = new ActionCallingContext();
+            foreach (var parameter in parameters)
+            {
+                var i = parameter.IndexOf('=');
+                if (i > 0) context.AddParameter(parameter.Substring(0, i), parameter.Substring(i + 1));
+            }
+            _out.WriteLine($"Action {actionName}:");
+            var result = new CommandLineInterpreter().Execute(actionName, context);
+            _out.WriteLine($"Action {actionName} returned {result}");
+            return result;
+        }
+
+        /// <summary>Ends the session: main end, then the add-ins' exit.</summary>
+        public void End()
+        {
+            Eplan.EplApi.ApplicationFramework.EventHandler.Fire("Eplan.EplApi.OnMainEnd");
+            foreach (var addIn in _addIns) addIn.OnExit();
+        }
+
+        public void PrintRibbon()
+        {
+            var tabs = new RibbonBar().Tabs;
+            if (tabs.Length == 0) _out.WriteLine("Ribbon: (empty)");
+            foreach (var tab in tabs)
+            {
+                _out.WriteLine($"Ribbon tab: {tab.Name}");
+                foreach (var group in tab.CommandGroups)
+                {
+                    _out.WriteLine($"  Group: {group.Name}");
+                    foreach (var command in group.Commands.Values)
+                    {
+                        _out.WriteLine($"    Command: {command.Text} -> {command.ActionCommandLine}");
+                    }
+                }
+            }
+        }
+
+        public void PrintActions()
+        {
+            _out.WriteLine("Registered actions: " + string.Join(", ", Actions.Keys.OrderBy(k => k)));
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using Eplan.HostRunner;
+using Telsarel.Interface.WMC.Configuration;
+using Xunit;
+
+namespace Telsarel.Interface.WMC.Eplan.Tests
+{
+    [CollectionDefinition("host", DisableParallelization = true)]
+    public class HostCollection
+    {
+    }
+
+    /// <summary>
+    /// Starts the add-in in the host runner once a test run, with its configuration in a folder of its own.
+    /// </summary>
+    public static class HostFixture
+    {
+        public static readonly string Home = Path.Combine(Path.GetTempPath(), "wmc-tests-" + Guid.NewGuid().ToString("N"));
+        private static EplanHost _host;
+
+        static HostFixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
+            Environment.SetEnvironmentVariable("HOME", Home);
+        }
+
+        public static string AddInPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Telsarel.Interface.WMC.Eplan.dll");
+
+        public static string LocalConfigPath => CheckConfigurationFolder.GetPathToLocalConfig();
+
+        public static EplanHost Start(TextWriter output)
+        {
+            if (_host == null)
+            {
+                _host = new EplanHost(output);
+                _host.Start(AddInPath);
+            }
+            return _host;
+        }
+
+        public static string ReadLog()
+        {
+            using (var stream = new FileStream(CheckConfigurationFolder.GetPathToLogFile(), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
