@@ -19,6 +19,24 @@ namespace Windmill.DataExchange.CAEdex
         Separator,
         /// <summary>Terminal element</summary>
         Terminal,
+        /// <summary>Accessory element</summary>
+        Accessory,
+        /// <summary>Terminal block (strip) element</summary>
+        Block,
+        /// <summary>Connection element</summary>
+        Connection,
+        /// <summary>Device element</summary>
+        Device,
+        /// <summary>Function element</summary>
+        FunctElement,
+        /// <summary>Generic device element</summary>
+        GenericDevice,
+        /// <summary>Jumper element</summary>
+        Jumper,
+        /// <summary>Structuring article element</summary>
+        StructuringArt,
+        /// <summary>Structuring function element</summary>
+        StructuringFunc,
         /// <summary>Unknown/unclassified element</summary>
         Unknown
     }
