@@ -24,9 +24,13 @@ namespace Eplan.HostRunner
 
         public Dictionary<string, IEplAction> Actions { get; } = new Dictionary<string, IEplAction>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>Registers and loads the add-in assembly, then starts it as EPLAN does.</summary>
+        /// <summary>
+        /// EPLAN's main start, then the add-in registered and loaded in the running session as EPLAN does
+        /// (OnRegister, OnInit, actions, OnInitGui): the add-in itself does its main-start work then.
+        /// </summary>
         public void Start(string addInPath)
         {
+            Guarded(() => Eplan.EplApi.ApplicationFramework.EventHandler.Fire("Eplan.EplApi.OnMainStart"));
             addInPath = Path.GetFullPath(addInPath);
             new Settings().SetStringSetting(AddInSetting, addInPath, 0);
             var assembly = Assembly.LoadFrom(addInPath);
@@ -52,8 +56,7 @@ namespace Eplan.HostRunner
                 CommandLineInterpreter.Register(name, action.Execute);
             }
 
-            foreach (var addIn in _addIns) addIn.OnInitGui();
-            Eplan.EplApi.ApplicationFramework.EventHandler.Fire("Eplan.EplApi.OnMainStart");
+            foreach (var addIn in _addIns) Guarded(() => addIn.OnInitGui());
         }
 
         /// <summary>Runs an action by name with Name=Value parameters.</summary>
@@ -66,7 +69,8 @@ namespace Eplan.HostRunner
                 if (i > 0) context.AddParameter(parameter.Substring(0, i), parameter.Substring(i + 1));
             }
             _out.WriteLine($"Action {actionName}:");
-            var result = new CommandLineInterpreter().Execute(actionName, context);
+            var result = false;
+            Guarded(() => result = new CommandLineInterpreter().Execute(actionName, context));
             _out.WriteLine($"Action {actionName} returned {result}");
             return result;
         }
@@ -74,8 +78,21 @@ namespace Eplan.HostRunner
         /// <summary>Ends the session: main end, then the add-ins' exit.</summary>
         public void End()
         {
-            Eplan.EplApi.ApplicationFramework.EventHandler.Fire("Eplan.EplApi.OnMainEnd");
-            foreach (var addIn in _addIns) addIn.OnExit();
+            Guarded(() => Eplan.EplApi.ApplicationFramework.EventHandler.Fire("Eplan.EplApi.OnMainEnd"));
+            foreach (var addIn in _addIns) Guarded(() => addIn.OnExit());
+        }
+
+        /// <summary>EPLAN catches what an add-in throws and reports it.</summary>
+        private void Guarded(Action call)
+        {
+            try
+            {
+                call();
+            }
+            catch (Exception e)
+            {
+                _out.WriteLine($"EPLAN: the add-in raised {e.GetType().Name}: {e.Message}");
+            }
         }
 
         public void PrintRibbon()

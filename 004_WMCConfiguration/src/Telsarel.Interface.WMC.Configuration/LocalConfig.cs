@@ -28,5 +28,8 @@ namespace Telsarel.Interface.WMC.Configuration
 
         [XmlElement("ImportBridges", IsNullable = false)]
         public bool ImportBridges { get; set; }
+
+        [XmlElement("UpdateNoteUrl", IsNullable = false)]
+        public string UpdateNoteUrl { get; set; }
     }
 }

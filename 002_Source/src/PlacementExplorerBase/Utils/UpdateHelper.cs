@@ -10,6 +10,7 @@ using Eplan.EplApi.ApplicationFramework;
 using Eplan.EplApi.Base;
 using Telsarel.Interface.WMC.Eplan.Models;
 using Telsarel.Interface.WMC.Infrastructure;
+using Telsarel.Interface.WMC.Infrastructure.Configuration;
 using Telsarel.Interface.WMC.Infrastructure.Telemetry;
 using Telsarel.Interface.WMC.Presentation.Resources;
 
@@ -42,7 +43,8 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         public UpdateAvailableEventArgs CheckUpdate()
         {
             string versionXml;
-            try { versionXml = _webClient.DownloadString(new Uri(Var.UpdateNoteUrl)); } catch { return null; }
+            var updateNoteUrl = ServiceProvider.GetService<IConfigManager>().LocalConfig?.UpdateNoteUrl;
+            try { versionXml = _webClient.DownloadString(new Uri(string.IsNullOrEmpty(updateNoteUrl) ? Var.UpdateNoteUrl : updateNoteUrl)); } catch { return null; }
 
             var serializer = new XmlSerializer(typeof(VersionInfo));
             var result = new UpdateAvailableEventArgs();
