@@ -29,7 +29,7 @@ namespace Eplan.EplApi.ApplicationFramework
     public class ActionCallingContext
     {
         private readonly Dictionary<string, string> _parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, object> _contextParameters = new Dictionary<string, object>();
+        private readonly ContextParameter _contextParameter = new ContextParameter();
 
         public void AddParameter(string name, string value) { _parameters[name] = value; }
 
@@ -42,9 +42,7 @@ namespace Eplan.EplApi.ApplicationFramework
 
         public string[] GetParameters() => _parameters.Keys.ToArray();
 
-        public void SetContextParameter(string name, object value) { _contextParameters[name] = value; }
-
-        public object GetContextParameter(string name) => _contextParameters.TryGetValue(name, out var value) ? value : null;
+        public ContextParameter GetContextParameter() => _contextParameter;
     }
 
     public interface IEventParameter

@@ -6,35 +6,37 @@ using System.IO;
 
 namespace Eplan.EplApi.Base
 {
+    // The decision enums hold the names of both naming styles that the callers use.
     public enum EnumDecisionType
     {
         eOkDecision = 0,
         eYesNoDecision = 1,
-        eYesNoCancelDecision = 2,
-        eOkCancelDecision = 3,
-        eRetryCancelDecision = 4,
-        eYesAllNoAllDecision = 5,
+        OKCancel = 3,
     }
 
     public enum EnumDecisionReturn
     {
-        eCANCEL = 0,
         eOK = 1,
-        eYES = 2,
-        eNO = 3,
-        eRETRY = 4,
-        eYES_ALL = 5,
-        eNO_ALL = 6,
-        eIGNORE = 7,
+        OK = 1,
+        eCANCEL = 2,
+        eYES = 3,
+        eNO = 4,
+        EnumDecisionReturn_IgnorePaint = 5,
+        EnumDecisionReturn_Ignore = 6,
     }
 
     public enum EnumDecisionIcon
     {
         eNONE = 0,
-        eINFORMATION = 1,
-        eQUESTION = 2,
+        eQUESTION = 1,
+        EnumDecision_Question = 1,
+        eINFORMATION = 2,
+        EnumDecision_Info = 2,
         eEXCLAMATION = 3,
+        EnumDecision_Warning = 3,
         eERROR = 4,
+        EnumDecision_Error = 4,
+        Error = 4,
     }
 
     public class Decider
@@ -54,9 +56,19 @@ namespace Eplan.EplApi.Base
                 case "n": case "no": return EnumDecisionReturn.eNO;
                 case "o": case "ok": return EnumDecisionReturn.eOK;
                 case "c": case "cancel": return EnumDecisionReturn.eCANCEL;
-                case "i": case "ignore": return EnumDecisionReturn.eIGNORE;
+                case "i": case "ignore": return EnumDecisionReturn.EnumDecisionReturn_IgnorePaint;
                 default: return eDefaultDecision;
             }
+        }
+
+        /// <summary>A file-select decision prints its title and reads the file; no answer cancels.</summary>
+        public EnumDecisionReturn Decide(FileSelectDecisionContext context)
+        {
+            Console.WriteLine($"[Decider] {context.Title}");
+            var answer = ReadAnswer("file (empty: cancel)");
+            if (string.IsNullOrWhiteSpace(answer)) return EnumDecisionReturn.eCANCEL;
+            context.AddFile(answer.Trim());
+            return EnumDecisionReturn.eOK;
         }
 
         internal static string ReadAnswer(string prompt)
@@ -69,14 +81,27 @@ namespace Eplan.EplApi.Base
         }
     }
 
-    public class BaseException : Exception
+    /// <summary>An EPLAN message: FixMessage writes it to the system messages.</summary>
+    public class BaseException : Exception, IDisposable
     {
+        public static List<string> SystemMessages { get; } = new List<string>();
+
+        public BaseException(string message) : this(message, MessageLevel.Message) { }
+
         public BaseException(string message, MessageLevel level) : base(message)
         {
             Level = level;
         }
 
         public MessageLevel Level { get; }
+
+        public void FixMessage()
+        {
+            SystemMessages.Add($"{Level}: {Message}");
+            Console.WriteLine($"[System message] {Level}: {Message}");
+        }
+
+        public void Dispose() { }
     }
 
     public enum MessageLevel

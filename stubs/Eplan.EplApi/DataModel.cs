@@ -1,10 +1,14 @@
-// Stand-in of EPLAN's Eplan.EplApi.DataModel: plain objects whose properties are stored by EPLAN property
-// number and read back through the typed property lists the callers use.
+// Stand-in of EPLAN's Eplan.EplApi.DataModel: plain objects kept in a project; their properties are stored by
+// EPLAN property number (PropertyNumbers.cs) and read back through the typed property lists the callers use.
+// Identifiers are "<project DatabaseIdentifier>/<object number>".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Eplan.EplApi.Base;
 using Eplan.EplApi.DataModel.E3D;
+using Eplan.EplApi.DataModel.EObjects;
+using Eplan.EplApi.MasterData;
 
 namespace Eplan.EplApi.DataModel
 {
@@ -18,82 +22,98 @@ namespace Eplan.EplApi.DataModel
 
         public static explicit operator AnyPropertyId(int id) => new AnyPropertyId(id);
 
-        public override string ToString() => AsInt.ToString(CultureInfo.InvariantCulture);
+        public static implicit operator AnyPropertyId(Properties.Function id) => new AnyPropertyId((int)id);
+
+        public static implicit operator AnyPropertyId(Properties.FunctionBase id) => new AnyPropertyId((int)id);
+
+        public static implicit operator AnyPropertyId(Properties.StorableObject id) => new AnyPropertyId((int)id);
     }
 
-    /// <summary>One property (with an index) of one object.</summary>
+    public class PropertyDefinition
+    {
+        public enum PropertyType { Undefined = 0, Int = 1, Double = 2, String = 3, MultiLangString = 4, Bool = 5 }
+
+        public PropertyType Type { get; internal set; } = PropertyType.String;
+    }
+
+    /// <summary>One property value: bound to an object's property, or a detached value.</summary>
     public class PropertyValue
     {
         private readonly StorableObject _owner;
-        private readonly int _id;
+        private readonly object _key;
         private readonly int _index;
+        private readonly object _value;
 
-        internal PropertyValue(StorableObject owner, int id, int index)
+        internal PropertyValue(StorableObject owner, object key, int index)
         {
             _owner = owner;
-            _id = id;
+            _key = key;
             _index = index;
         }
 
-        public int Id => _id;
+        private PropertyValue(object value) { _value = value; }
 
-        internal object Raw => _owner.GetRaw(_id, _index);
+        internal object Raw => _owner == null ? _value : _owner.GetRaw(_key, _index);
 
         public bool IsEmpty => Raw == null || Raw as string == string.Empty;
 
-        public PropertyValue this[int index] => new PropertyValue(_owner, _id, index);
+        public PropertyValue this[int index] => new PropertyValue(_owner, _key, index);
 
-        public void Set(string value) => _owner.SetRaw(_id, _index, value);
+        public PropertyDefinition Definition => _owner?.Project?.GetDefinition(_key as string) ?? new PropertyDefinition();
 
-        public void Set(int value) => _owner.SetRaw(_id, _index, value);
+        public void Set(object value) => _owner.SetRaw(_key, _index, value is PropertyValue p ? p.Raw : value);
 
-        public void Set(double value) => _owner.SetRaw(_id, _index, value);
+        public override string ToString() => Raw is bool b ? (b ? "1" : "0") : Convert.ToString(Raw, CultureInfo.InvariantCulture) ?? string.Empty;
 
-        public void Set(bool value) => _owner.SetRaw(_id, _index, value);
+        public int ToInt() => Raw is int i ? i : int.TryParse(ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out var p) ? p : 0;
 
-        public int[] Indexes => _owner.GetIndexes(_id);
+        public double ToDouble() => Raw is double d ? d : double.TryParse(ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out var p) ? p : 0;
 
-        public override string ToString() => Convert.ToString(Raw, CultureInfo.InvariantCulture) ?? string.Empty;
-
-        public string ToString(Base.ISOCode.Language language) => ToString();
+        public bool ToBool() => Raw is bool b ? b : ToString() == "1" || string.Equals(ToString(), "true", StringComparison.OrdinalIgnoreCase);
 
         public MultiLangString ToMultiLangString() => new MultiLangString(ToString());
 
         public static implicit operator string(PropertyValue value) => value?.ToString();
 
-        public static implicit operator int(PropertyValue value) =>
-            value.Raw is int i ? i : int.TryParse(value.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out var p) ? p : 0;
+        public static implicit operator int(PropertyValue value) => value.ToInt();
 
-        public static implicit operator double(PropertyValue value) =>
-            value.Raw is double d ? d : double.TryParse(value.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out var p) ? p : 0;
+        public static implicit operator double(PropertyValue value) => value.ToDouble();
 
-        public static implicit operator bool(PropertyValue value) =>
-            value.Raw is bool b ? b : (value.ToString() == "1" || string.Equals(value.ToString(), "true", StringComparison.OrdinalIgnoreCase));
+        public static implicit operator bool(PropertyValue value) => value.ToBool();
+
+        public static implicit operator PropertyValue(string value) => new PropertyValue(value);
+
+        public static implicit operator PropertyValue(int value) => new PropertyValue(value);
+
+        public static implicit operator PropertyValue(bool value) => new PropertyValue(value);
+
+        public static implicit operator PropertyValue(double value) => new PropertyValue(value);
     }
 
     public class MultiLangString
     {
-        private string _text;
+        private readonly Dictionary<ISOCode.Language, string> _texts = new Dictionary<ISOCode.Language, string>();
 
-        public MultiLangString() : this(string.Empty) { }
+        public MultiLangString() { }
 
-        public MultiLangString(string text) { _text = text; }
+        public MultiLangString(string text) { _texts[ISOCode.Language.L___] = text; }
 
-        public void SetAsString(string text) { _text = text; }
+        public void AddString(ISOCode.Language language, string text) { _texts[language] = text; }
 
-        public string GetAsString() => _text;
+        public string GetStringToDisplay(ISOCode.Language language) =>
+            _texts.TryGetValue(language, out var t) ? t : _texts.Values.FirstOrDefault() ?? string.Empty;
 
-        public string GetStringToDisplay(Base.ISOCode.Language language) => _text;
-
-        public override string ToString() => _text;
+        public override string ToString() => GetStringToDisplay(ISOCode.Language.L___);
     }
 
-    /// <summary>All properties of an object, by number; the named ones are in the partial parts.</summary>
-    public partial class PropertyList
+    /// <summary>The properties of an object: by number, by user-defined name, and by their EPLAN names (PropertyNumbers.cs).</summary>
+    public partial class UniversalPropertyList
     {
         internal readonly StorableObject Owner;
 
-        internal PropertyList(StorableObject owner) { Owner = owner; }
+        public UniversalPropertyList() : this(new DetachedObject()) { }
+
+        internal UniversalPropertyList(StorableObject owner) { Owner = owner; }
 
         public PropertyValue this[AnyPropertyId id] => new PropertyValue(Owner, id.AsInt, 0);
 
@@ -101,95 +121,315 @@ namespace Eplan.EplApi.DataModel
 
         public PropertyValue this[int id] => new PropertyValue(Owner, id, 0);
 
+        public PropertyValue this[string userDefinedName] => new PropertyValue(Owner, userDefinedName, 0);
+
         public PropertyValue get_Property(AnyPropertyId id) => this[id];
 
-        public PropertyValue get_PropertyValue(AnyPropertyId id) => this[id];
+        public PropertyValue get_Property(string userDefinedName) => this[userDefinedName];
+
+        public void set_Property(string userDefinedName, PropertyValue value) => this[userDefinedName].Set(value);
 
         public bool Exists(AnyPropertyId id) => Owner.Values.ContainsKey(id.AsInt);
 
-        protected PropertyValue P(int id) => new PropertyValue(Owner, id, 0);
+        internal IEnumerable<KeyValuePair<object, object>> Set => Owner.Values.Select(v => new KeyValuePair<object, object>(v.Key, v.Value.FirstOrDefault().Value));
+
+        private PropertyValue P(int id) => new PropertyValue(Owner, id, 0);
+
+        private void P(int id, PropertyValue value) => P(id).Set(value);
+    }
+
+    public class ProjectPropertyList : UniversalPropertyList { internal ProjectPropertyList(StorableObject o) : base(o) { } }
+
+    public class ArticlePropertyList : UniversalPropertyList { internal ArticlePropertyList(StorableObject o) : base(o) { } }
+
+    public class ArticleReferencePropertyList : UniversalPropertyList { internal ArticleReferencePropertyList(StorableObject o) : base(o) { } }
+
+    public class FunctionBasePropertyList : UniversalPropertyList
+    {
+        public FunctionBasePropertyList() { }
+
+        internal FunctionBasePropertyList(StorableObject o) : base(o) { }
+    }
+
+    public class FunctionPropertyList : FunctionBasePropertyList
+    {
+        public FunctionPropertyList() { }
+
+        internal FunctionPropertyList(StorableObject o) : base(o) { }
+    }
+
+    internal class DetachedObject : StorableObject
+    {
     }
 
     public abstract class StorableObject
     {
-        internal readonly Dictionary<int, SortedDictionary<int, object>> Values = new Dictionary<int, SortedDictionary<int, object>>();
-
-        protected StorableObject()
-        {
-            Properties = new PropertyList(this);
-        }
+        internal readonly Dictionary<object, SortedDictionary<int, object>> Values = new Dictionary<object, SortedDictionary<int, object>>();
+        internal readonly Dictionary<string, int> Links = new Dictionary<string, int>();
+        private Project _project;
 
         /// <summary>The object's number in its project.</summary>
         public int Number { get; internal set; }
 
         public Project Project { get => this as Project ?? _project; internal set => _project = value; }
 
-        private Project _project;
-
-        public PropertyList Properties { get; }
+        public UniversalPropertyList Properties => new UniversalPropertyList(this);
 
         public bool IsValid => !IsDeleted;
 
+        public bool IsTransient => false;
+
         internal bool IsDeleted { get; set; }
 
-        public string ObjectIdentifier => $"{Project?.DatabaseIdentifier}/{Number}";
+        public long ObjectIdentifier => Number;
 
-        internal object GetRaw(int id, int index) =>
-            Values.TryGetValue(id, out var byIndex) && byIndex.TryGetValue(index, out var value) ? value : null;
+        public string ToStringIdentifier() => $"{Project?.DatabaseIdentifier}/{Number}";
 
-        internal void SetRaw(int id, int index, object value)
+        public override string ToString() => ToStringIdentifier();
+
+        public StorableObject[] CrossReferencedObjectsAll
         {
-            if (!Values.TryGetValue(id, out var byIndex)) Values[id] = byIndex = new SortedDictionary<int, object>();
-            byIndex[index] = value;
+            get
+            {
+                var name = GetRaw(20001, 0) as string;
+                return string.IsNullOrEmpty(name) ? new StorableObject[0]
+                    : Project.Objects.Where(o => o != this && o.IsValid && o.GetRaw(20001, 0) as string == name).ToArray();
+            }
         }
 
-        internal int[] GetIndexes(int id) => Values.TryGetValue(id, out var byIndex) ? byIndex.Keys.ToArray() : new int[0];
+        public static StorableObject FromStringIdentifier(string identifier)
+        {
+            StorableObject found = null;
+            TryParseIdentifier(identifier, ref found);
+            return found;
+        }
+
+        public static bool TryParseIdentifier(string identifier, ref StorableObject storableObject)
+        {
+            var parts = (identifier ?? string.Empty).Split('/');
+            if (parts.Length != 2 || !int.TryParse(parts[1], out var number)) return false;
+            var project = ProjectManager.Opened.FirstOrDefault(p => p.DatabaseIdentifier == parts[0]);
+            storableObject = project?.Find(number);
+            return storableObject != null;
+        }
+
+        public void StoreToObject() { }
+
+        public void MakePersistent() { }
+
+        public void LockObject() { }
+
+        public virtual void Remove()
+        {
+            IsDeleted = true;
+            Project?.Objects.Remove(this);
+            foreach (var child in Project?.Objects.Where(o => o.Links.ContainsValue(Number) && (o is ArticleReference || o is Placement3D)).ToList()
+                                  ?? new List<StorableObject>())
+            {
+                child.Remove();
+            }
+        }
+
+        internal virtual object GetRaw(object key, int index) =>
+            Values.TryGetValue(key, out var byIndex) && byIndex.TryGetValue(index, out var value) ? value : null;
+
+        internal void SetRaw(object key, int index, object value)
+        {
+            if (!Values.TryGetValue(key, out var byIndex)) Values[key] = byIndex = new SortedDictionary<int, object>();
+            byIndex[index] = value;
+            if (key is string name) Project?.RequireDefinition(name);
+        }
+
+        internal T Linked<T>(string link) where T : StorableObject =>
+            Links.TryGetValue(link, out var number) ? Project?.Find(number) as T : null;
+
+        internal void Link(string link, StorableObject target)
+        {
+            if (target == null) Links.Remove(link);
+            else Links[link] = target.Number;
+        }
+
+        internal IEnumerable<T> LinkedFrom<T>(string link) where T : StorableObject =>
+            Project.Objects.OfType<T>().Where(o => o.Links.TryGetValue(link, out var n) && n == Number);
     }
 
     public class UserDefinedPropertyDefinition : StorableObject
     {
-        public string IdentifyingName { get; set; }
+        public string IdentifyingName { get; internal set; }
+
+        public PropertyDefinition.PropertyType Type { get; internal set; }
+
+        public MultiLangString Name { get; set; }
+
+        public static UserDefinedPropertyDefinition Create(Project project, string identifyingName, PropertyDefinition.PropertyType type)
+        {
+            return project.AddDefinition(identifyingName, type);
+        }
     }
 
     public interface IArticleUser
     {
         ArticleReference[] ArticleReferences { get; }
+
+        bool CanHaveArticleData { get; }
+
+        ArticleReference AddArticleReference(string partNr);
+
+        ArticleReference AddArticleReference(string partNr, string variantNr, int count, bool bAddToEnd);
     }
 
     public interface IFunctionBase
     {
+        string Name { get; }
     }
 
     public class Article : StorableObject
     {
+        public new ArticlePropertyList Properties => new ArticlePropertyList(this);
+
+        internal MDPart Part { get; set; }
+
+        internal override object GetRaw(object key, int index) => Part?.GetRaw(key, index);
     }
 
     public class ArticleReference : StorableObject
     {
-        public Article Article { get; internal set; }
+        public new ArticleReferencePropertyList Properties => new ArticleReferencePropertyList(this);
+
+        public Article Article => Project.GetArticle(PartNr, VariantNr);
+
+        public StorableObject ParentObject => Linked<StorableObject>("parent");
+
+        public string PartNr { get => (string)GetRaw(20481, 0); set => SetRaw(20481, 0, value); }
+
+        public string VariantNr { get => (string)GetRaw(20482, 0) ?? "1"; set => SetRaw(20482, 0, value); }
+
+        public int Count { get => GetRaw(20483, 0) is int c ? c : 1; set => SetRaw(20483, 0, value); }
+
+        public int ReferencePos => ((IArticleUser)ParentObject).ArticleReferences.ToList().IndexOf(this) + 1;
+
+        public string IdentifyingName => $"{(ParentObject as IFunctionBase)?.Name} ({PartNr})";
+
+        internal override object GetRaw(object key, int index) => base.GetRaw(key, index) ?? (key is int i && i >= 22000 ? Article?.GetRaw(key, index) : null);
+
+        public void RemoveArticleReference() => Remove();
     }
 
     public class Page : StorableObject
     {
+        public Function[] Functions => LinkedFrom<Function>("page").ToArray();
     }
 
-    public class Function : StorableObject, IFunctionBase, IArticleUser
+    /// <summary>Functions, 2D and 3D: name, article references and function definition.</summary>
+    public abstract class FunctionBase : StorableObject, IFunctionBase, IArticleUser
     {
-        public ArticleReference[] ArticleReferences => new ArticleReference[0];
+        public new FunctionPropertyList Properties => new FunctionPropertyList(this);
+
+        public string Name => (string)GetRaw(20001, 0) ?? string.Empty;
+
+        public string NameParts { get => (string)GetRaw(20001, 0); set => SetRaw(20001, 0, value); }
+
+        public FunctionDefinition FunctionDefinition
+        {
+            get => FunctionDefinition.Parse(Project, (string)GetRaw(20188, 0));
+            set => SetRaw(20188, 0, value?.ToString());
+        }
+
+        public ArticleReference[] ArticleReferences => LinkedFrom<ArticleReference>("parent").ToArray();
+
+        public virtual bool CanHaveArticleData => true;
+
+        public ArticleReference AddArticleReference(string partNr) => AddArticleReference(partNr, "1", 1, true);
+
+        public ArticleReference AddArticleReference(string partNr, string variantNr, int count, bool bAddToEnd) =>
+            Project.AddArticleReference(this, partNr, variantNr, count);
     }
 
-    public class Project : StorableObject
+    public class Function : FunctionBase
     {
-        internal readonly List<StorableObject> Objects = new List<StorableObject>();
-        internal readonly List<UserDefinedPropertyDefinition> UserProperties = new List<UserDefinedPropertyDefinition>();
+        public Function ParentFunction => Linked<Function>("main");
 
-        public string DatabaseIdentifier { get; internal set; } = "1";
+        public Page Page => Linked<Page>("page");
 
-        public string ProjectLinkFilePath { get; internal set; }
+        public void Create(Project project, FunctionDefinition functionDefinition)
+        {
+            project.Add(this);
+            FunctionDefinition = functionDefinition;
+        }
+    }
 
-        public UserDefinedPropertyDefinition[] UserDefinedPropertyDefinitions => UserProperties.ToArray();
+    public enum FunctionCategory
+    {
+        Undefined = 0,
+        Structuring = 1,
+        Terminal = 45,
+        Cable = 10,
+        MountingRail = 15102,
+    }
 
-        public InstallationSpace[] InstallationSpaces => Objects.OfType<InstallationSpace>().ToArray();
+    public class FunctionDefinition
+    {
+        public FunctionDefinition(Project project, FunctionCategory category, int group, int id)
+        {
+            FunctionCategory = category;
+            Group = group;
+            Id = id;
+        }
+
+        public FunctionCategory FunctionCategory { get; }
+
+        public int Group { get; }
+
+        public int Id { get; }
+
+        public override string ToString() => $"{(int)FunctionCategory}/{Group}/{Id}";
+
+        internal static FunctionDefinition Parse(Project project, string value)
+        {
+            var parts = (value ?? string.Empty).Split('/');
+            return parts.Length == 3 && parts.All(p => int.TryParse(p, out _))
+                ? new FunctionDefinition(project, (FunctionCategory)int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]))
+                : null;
+        }
+    }
+
+    /// <summary>Merged functions: the representatives of functions that share a name.</summary>
+    public class MergedFunction
+    {
+        public MergedFunction(IFunctionBase function) { FirstWinner = function; }
+
+        public IFunctionBase FirstWinner { get; }
+
+        public static MergedFunction[] CreateMergedFunctions(Function[] functions) =>
+            functions.GroupBy(f => string.IsNullOrEmpty(f.Name) ? f.ToStringIdentifier() : f.Name).Select(g => new MergedFunction(g.First())).ToArray();
+    }
+
+    public class LockingVector : IDisposable
+    {
+        public int PauseManualLock() => 0;
+
+        public void ResumeManualLock(int stateId) { }
+
+        public void Dispose() { }
+    }
+
+    /// <summary>A transaction of changes; the stand-in keeps every change.</summary>
+    public class SafetyPoint : IDisposable
+    {
+        public static SafetyPoint Create() => new SafetyPoint();
+
+        public void Commit() { }
+
+        public void Dispose() { }
+    }
+
+    public class Properties
+    {
+        public enum Function { FUNC_CATEGORY_GROUP_ID = 20187, FUNC_DEFINITION__DESIGNATION = 20188 }
+
+        public enum FunctionBase { FUNC_FULLNAME = 20001 }
+
+        public enum StorableObject { SO_NAME = 20001 }
     }
 }
 
@@ -197,60 +437,33 @@ namespace Eplan.EplApi.DataModel.EObjects
 {
     public class Terminal : Function
     {
+        public bool IsMainTerminal => !Links.ContainsKey("main");
+
+        public Terminal[] SubTerminals => LinkedFrom<Terminal>("main").ToArray();
+
+        public TerminalStrip TerminalStrip => Linked<TerminalStrip>("strip") ?? ((Terminal)ParentFunction)?.TerminalStrip;
+
+        public class TerminalStripCache : IDisposable
+        {
+            public void Dispose() { }
+        }
     }
 
     public class TerminalStrip : Function
     {
-    }
-}
+        public Terminal[] Terminals => LinkedFrom<Terminal>("strip").ToArray();
 
-namespace Eplan.EplApi.DataModel.E3D
-{
-    using global::System.Windows.Media.Media3D;
-
-    public class Placement3D : StorableObject
-    {
-        internal readonly List<Placement3D> ChildList = new List<Placement3D>();
-
-        public Placement3D[] Children => ChildList.ToArray();
-
-        public Matrix3D RelativeTransformationOfMacro => Matrix3D.Identity;
+        public Bridge[] Bridges_Split => new Bridge[0];
     }
 
-    public class InstallationSpace : Placement3D
+    public class Bridge
     {
-    }
+        public bool IsVertical { get; }
 
-    public class MountingRail : Placement3D, IFunctionBase
-    {
-    }
-}
+        public int Type { get; }
 
-namespace Eplan.EplApi.HEServices
-{
-    using Eplan.EplApi.DataModel;
+        public Terminal Term { get; }
 
-    public class SelectionSet
-    {
-        /// <summary>Set by the host: the open project and the selected objects.</summary>
-        public static Project HostProject { get; set; }
-
-        public static List<StorableObject> HostSelection { get; } = new List<StorableObject>();
-
-        public StorableObject[] Selection => HostSelection.ToArray();
-
-        public StorableObject[] SelectionRecursive => HostSelection.ToArray();
-
-        public Project GetCurrentProject(bool bAskUser) => HostProject;
-    }
-}
-
-namespace Eplan.EplApi.Base.ISOCode
-{
-    public enum Language
-    {
-        L___ = 0,
-        L_en_US = 1,
-        L_de_DE = 2,
+        public Terminal[] Terminals { get; } = new Terminal[0];
     }
 }

@@ -6,7 +6,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Eplan.EplApi.ApplicationFramework;
+using Eplan.EplApi.Base;
+using Eplan.EplApi.DataModel;
+using Eplan.EplApi.EServices;
 using Eplan.EplApi.Gui;
+using Eplan.EplApi.HEServices;
 
 namespace Eplan.HostRunner
 {
@@ -46,6 +50,17 @@ namespace Eplan.HostRunner
 
             foreach (var addIn in _addIns) addIn.OnInit();
 
+            foreach (var type in types.Where(t => typeof(Message).IsAssignableFrom(t)))
+            {
+                var message = (Message)Activator.CreateInstance(type);
+                string creator = null;
+                IMessage.Region region = 0;
+                IMessage.Classification classification = 0;
+                int id = 0, ordinal = 0;
+                message.OnRegister(ref creator, ref region, ref id, ref classification, ref ordinal);
+                PrjMessagesRegisteredCollection.Registered[((int)region, id)] = message;
+            }
+
             foreach (var type in types.Where(t => typeof(IEplAction).IsAssignableFrom(t)))
             {
                 var action = (IEplAction)Activator.CreateInstance(type);
@@ -57,6 +72,31 @@ namespace Eplan.HostRunner
             }
 
             foreach (var addIn in _addIns) Guarded(() => addIn.OnInitGui());
+        }
+
+        /// <summary>Opens a project file and makes it the current project, selected as a whole or by the objects named.</summary>
+        public Project Open(string projectPath, IEnumerable<int> selection)
+        {
+            var project = ProjectManager.Open(projectPath);
+            SelectionSet.HostProject = project;
+            PathInfo.HostMacros = Path.Combine(Path.GetDirectoryName(project.ProjectLinkFilePath), "Macros");
+            SelectionSet.HostSelection.Clear();
+            var numbers = selection?.ToList() ?? new List<int>();
+            SelectionSet.HostSelection.AddRange(numbers.Count == 0
+                ? new StorableObject[] { project }
+                : numbers.Select(n => StorableObject.FromStringIdentifier($"{project.DatabaseIdentifier}/{n}")).Where(o => o != null));
+            return project;
+        }
+
+        /// <summary>Prints the project's messages with their message class's text.</summary>
+        public void PrintMessages(Project project)
+        {
+            foreach (var message in PrjMessagesCollection.Of(project))
+            {
+                PrjMessagesRegisteredCollection.Registered.TryGetValue((message.GetGroup(), message.GetId()), out var registered);
+                var text = registered?.GetMessageText().Replace("%1!s!", message.Text) ?? message.Text;
+                _out.WriteLine($"Project message {message.GetGroup()}/{message.GetId()}: {text} [{message.Object1}]");
+            }
         }
 
         /// <summary>Runs an action by name with Name=Value parameters.</summary>

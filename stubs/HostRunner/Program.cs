@@ -1,4 +1,5 @@
-// The host runner's command line: HostRunner <add-in.dll> [ActionName [Name=Value ...]]
+// The host runner's command line:
+// HostRunner <add-in.dll> [--project <file.elk>] [--select <number,number>] [ActionName [Name=Value ...]]
 using System;
 using System.Linq;
 
@@ -10,8 +11,18 @@ namespace Eplan.HostRunner
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: HostRunner <add-in.dll> [ActionName [Name=Value ...]]");
+                Console.Error.WriteLine("usage: HostRunner <add-in.dll> [--project <file.elk>] [--select <number,number>] [ActionName [Name=Value ...]]");
                 return 2;
+            }
+
+            var rest = args.Skip(1).ToList();
+            string projectPath = null;
+            var selection = new int[0];
+            while (rest.Count > 1 && rest[0].StartsWith("--"))
+            {
+                if (rest[0] == "--project") projectPath = rest[1];
+                if (rest[0] == "--select") selection = rest[1].Split(',').Select(int.Parse).ToArray();
+                rest.RemoveRange(0, 2);
             }
 
             var host = new EplanHost(Console.Out);
@@ -19,10 +30,18 @@ namespace Eplan.HostRunner
             host.PrintRibbon();
             host.PrintActions();
 
+            var project = projectPath == null ? null : host.Open(projectPath, selection);
             var result = true;
-            if (args.Length > 1)
+            if (rest.Count > 0)
             {
-                result = host.Run(args[1], args.Skip(2));
+                result = host.Run(rest[0], rest.Skip(1));
+            }
+
+            if (project != null)
+            {
+                host.PrintMessages(project);
+                project.Save();
+                Console.WriteLine($"Project written: {project.ProjectLinkFilePath}");
             }
 
             host.End();

@@ -47,7 +47,7 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             Assert.True(readBlock.TryGetAttributeBool(".isRotated", "T1"));
             Assert.Null(readBlock.TryGetAttributeBool(".isRotated", "T2"));
             Assert.Equal(new[] { "T1", "B2" }, readBlock.ChildsRefs.Select(c => c.Key));
-            Assert.Equal(new[] { readTerminal, readBridge }, readBlock.Children);
+            Assert.Equal(new[] { readTerminal, readBridge }, readBlock.Childs);
             Assert.Equal(new[] { readBlock }, readTerminal.Parents);
             Assert.Equal(new[] { readBlock, readTerminal }, readBridge.Parents);
             Assert.Equal("1", CAEdexTier.GetTiers(readBlock).Single().Tier);
@@ -64,7 +64,8 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             var added = document.AddEntry(EntryType.Marker);
 
             Assert.Equal("1", document.Entries.First().TryGetName());
-            Assert.DoesNotContain(added.Id, new[] { 4, 7 });
+            Assert.DoesNotContain(added.Id, new[] { "4", "7" });
+            Assert.Equal(new[] { "X" }, document.Entries.Single(e => e.Id == "7").GetChildRefTokenIds(document.Entries.First()));
             Assert.Equal(3, document.Entries.Select(e => e.Id).Distinct().Count());
         }
 

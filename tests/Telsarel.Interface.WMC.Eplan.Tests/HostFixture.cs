@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Eplan.EplApi.DataModel;
 using Eplan.HostRunner;
 using Telsarel.Interface.WMC.Configuration;
 using Xunit;
@@ -37,6 +38,17 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
                 _host.Start(AddInPath);
             }
             return _host;
+        }
+
+        /// <summary>Opens a copy of a project file of the tests' data, selected as a whole or by the objects named.</summary>
+        public static Project OpenProject(string name, params int[] selection)
+        {
+            Start(new StringWriter());
+            var folder = Path.Combine(Home, "projects-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var path = Path.Combine(folder, name);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name), path);
+            return _host.Open(path, selection);
         }
 
         public static string ReadLog()

@@ -17,6 +17,9 @@ namespace Telsarel.Interface.WMC.Configuration
         [XmlElement("DesignerPath", IsNullable = false)]
         public string DesignerPath { get; set; }
 
+        [XmlElement("DesignerPathType", IsNullable = false)]
+        public int DesignerPathType { get; set; }
+
         [XmlElement("ExchangeDataDir", IsNullable = false)]
         public string ExchangeDataDir { get; set; }
 
@@ -28,6 +31,9 @@ namespace Telsarel.Interface.WMC.Configuration
 
         [XmlElement("ImportBridges", IsNullable = false)]
         public bool ImportBridges { get; set; }
+
+        [XmlElement("ExportOnlySaddleJumperBridges", IsNullable = false)]
+        public bool ExportOnlySaddleJumperBridges { get; set; }
 
         [XmlElement("UpdateNoteUrl", IsNullable = false)]
         public string UpdateNoteUrl { get; set; }

@@ -21,7 +21,7 @@ namespace Windmill.DataExchange.CAEdex
 
         public CAEdexDocument Document { get; }
 
-        public int Id => _core.id;
+        public string Id => _core.id.ToString(CultureInfo.InvariantCulture);
 
         public EntryType EntryType => Enum.TryParse(_core.type, out EntryType type) ? type : EntryType.Unknown;
 
@@ -34,10 +34,18 @@ namespace Windmill.DataExchange.CAEdex
             _core.ChildRef.Where(r => Document._entries.ContainsKey(r.id))
                 .Select(r => new KeyValuePair<string, CAEdexEntry>(r.tokenId, Document._entries[r.id]));
 
-        public IEnumerable<CAEdexEntry> Children => ChildsRefs.Select(r => r.Value);
+        public IEnumerable<CAEdexEntry> Childs => ChildsRefs.Select(r => r.Value);
 
         public IEnumerable<CAEdexEntry> Parents =>
-            Document._childParentRealtionship.TryGetValue(Id, out var parents) ? parents : Enumerable.Empty<CAEdexEntry>();
+            Document._childParentRealtionship.TryGetValue(_core.id, out var parents) ? parents : Enumerable.Empty<CAEdexEntry>();
+
+        /// <summary>
+        /// The token ids of the child refs to the child entry.
+        /// </summary>
+        public string[] GetChildRefTokenIds(CAEdexEntry child)
+        {
+            return ChildsRefs.Where(r => r.Value == child).Select(r => r.Key).ToArray();
+        }
 
         #region attributes
 
@@ -100,8 +108,8 @@ namespace Windmill.DataExchange.CAEdex
                 throw new ArgumentNullException(nameof(child));
             }
 
-            _core.ChildRef.Add(new Core.CAEdexEntryChildRef { id = child.Id, tokenId = tokenId });
-            Document.AddChildParentRelationship(child.Id, this);
+            _core.ChildRef.Add(new Core.CAEdexEntryChildRef { id = child._core.id, tokenId = tokenId });
+            Document.AddChildParentRelationship(child._core.id, this);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <returns>
         ///   <c>System.String.getManufacturer</c>
         /// </returns>
-        public static string GetManufacturer(ArticleReference articleReference)
+        public static string GetManufacturer(this ArticleReference articleReference)
         {
             var article = articleReference.Article;
             if (article == null)
@@ -100,7 +100,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <summary>
         /// Gets the internal Value of the given property.
         /// </summary>
-        public static string TryGetPropertyValue(PropertyValue propertyValue)
+        public static string TryGetPropertyValue(this PropertyValue propertyValue)
         {
             return propertyValue.IsEmpty || string.IsNullOrWhiteSpace(propertyValue.ToString()) ? null : propertyValue.ToString();
         }
@@ -153,7 +153,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <returns>
         ///   <c>System.Double.getRotationAngle</c>
         /// </returns>
-        public static double GetRelativeRotationAngle(Placement3D placement3D)
+        public static double GetRelativeRotationAngle(this Placement3D placement3D)
         {
             return (-1) * Math.Atan2(placement3D.RelativeTransformationOfMacro.M21, placement3D.RelativeTransformationOfMacro.M11) * (180.0 / Math.PI);
         }
@@ -227,7 +227,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// Gets the hierarchy IDs.
         /// </summary>
         /// <param name="functionBase">The function base.</param>
-        public static List<int> GetHierarchyIds(IFunctionBase functionBase)
+        public static List<int> GetHierarchyIds(this IFunctionBase functionBase)
         {
             var project = ((StorableObject)functionBase)?.Project ?? new SelectionSet().GetCurrentProject(false);
             // default project hierarchy

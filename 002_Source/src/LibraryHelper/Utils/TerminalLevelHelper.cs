@@ -2,7 +2,6 @@ using Eplan.EplApi.DataModel;
 using Eplan.EplApi.DataModel.EObjects;
 using System.Linq;
 using Windmill.DataExchange.CAEdex;
-using Windmill.DataExchange.CAEdex.Core;
 
 namespace Telsarel.Interface.WMC.Eplan.Utils
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Eplan.EplApi.Base;
 using Eplan.EplApi.DataModel;
-using Eplan.EplApi.DataModel.Properties;
 using Telsarel.Interface.WMC.Eplan.Models;
 
 namespace Telsarel.Interface.WMC.Eplan.Utils

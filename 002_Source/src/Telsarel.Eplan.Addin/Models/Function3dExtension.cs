@@ -1,6 +1,5 @@
 using Eplan.EplApi.DataModel;
 using Eplan.EplApi.DataModel.E3D;
-using Eplan.EplApi.DataModel.Properties;
 
 namespace Telsarel.Interface.WMC.Eplan.Models
 {

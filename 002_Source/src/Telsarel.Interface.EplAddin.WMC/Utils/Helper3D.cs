@@ -7,12 +7,11 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
     using System.Windows.Media.Media3D;
     using global::Eplan.EplApi.Base;
     using global::Eplan.EplApi.DataModel.E3D;
-    using global::Eplan.EplApi.DataModel.E3D.Mate.Enums;
 
     /// <summary>
     /// Helper class with utility methods,used with 3D instances.
     /// </summary>
-    public class Helper3D
+    public static class Helper3D
     {
         /// <summary>
         /// Class containing constant values for names of parent mates.
@@ -124,7 +123,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <param name="placement">Part of the element's 3D appearance hierarchy.
         /// Placements are oriented in 3D space.</param>
         /// <returns>X = width, Y = height, Z = depth</returns>
-        public static Size3D GetBoundingBox(Placement3D placement)
+        public static Size3D GetBoundingBox(this Placement3D placement)
         {
             return GetBoundingBox(placement, placement.Parent);
         }
@@ -159,7 +158,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// Placements are oriented in 3D space.</param>
         /// <param name="parentAbsoluteTransformation">Parent's absolute transformation matrix</param>
         /// <returns>X = width, Y = height, Z = depth</returns>
-        public static Size3D GetBoundingBox(Placement3D placement, Matrix3D parentAbsoluteTransformation)
+        public static Size3D GetBoundingBox(this Placement3D placement, Matrix3D parentAbsoluteTransformation)
         {
             // V1
             var A = placement.FindSourceMate(MateNames.LOWER_LEFT, PlacementOptions.All) ?? placement.FindTargetMate(MateNames.LOWER_LEFT);
@@ -282,7 +281,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// with the known math formula.
         /// Instead we use an IFTRUE if mate statement to determine our rotation from the master
         /// </summary>
-        public static bool IsRotated(Placement3D placement3D, Placement3D parent = null)
+        public static bool IsRotated(this Placement3D placement3D, Placement3D parent = null)
         {
             if (parent == null)
             {
@@ -394,7 +393,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <param name="point">point3d object</param>
         /// <param name="parentTransformation">transformation matrix</param>
         /// <returns>transformed point, or null if the matrix cannot be inverted</returns>
-        public static Point3D? Transform(Point3D point, Matrix3D parentTransformation)
+        public static Point3D? Transform(this Point3D point, Matrix3D parentTransformation)
         {
             try
             {
@@ -451,7 +450,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <param name="placement"><see cref="Placement3D"/></param>
         /// <param name="parent"><see cref="Placement3D"/></param>
         /// <returns>Top left point of placement</returns>
-        public static Point3D GetLocation(Placement3D placement, Placement3D parent)
+        public static Point3D GetLocation(this Placement3D placement, Placement3D parent)
         {
             return GetLocation(placement, parent.AbsoluteTransformation);
         }

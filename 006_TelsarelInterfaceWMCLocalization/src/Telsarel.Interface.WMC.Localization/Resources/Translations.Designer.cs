@@ -726,5 +726,113 @@ namespace Telsarel.Interface.WMC.Presentation.Resources {
                 return ResourceManager.GetString("SubMenu_placeAccessoriesAction", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating entries for article references.
+        /// </summary>
+        public static string ProgressExport_CreateEntriesForArticleReferences {
+            get {
+                return ResourceManager.GetString("ProgressExport_CreateEntriesForArticleReferences", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Creating entries for devices.
+        /// </summary>
+        public static string ProgressExport_CreateEntriesForDevices {
+            get {
+                return ResourceManager.GetString("ProgressExport_CreateEntriesForDevices", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Determining mounting rails.
+        /// </summary>
+        public static string ProgressExport_DeterminingMountingRails {
+            get {
+                return ResourceManager.GetString("ProgressExport_DeterminingMountingRails", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Determining terminal strips.
+        /// </summary>
+        public static string ProgressExport_DeterminingTerminalStrips {
+            get {
+                return ResourceManager.GetString("ProgressExport_DeterminingTerminalStrips", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adding terminal numbers.
+        /// </summary>
+        public static string ProgressExport_AddingTerminalNumbers {
+            get {
+                return ResourceManager.GetString("ProgressExport_AddingTerminalNumbers", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adding bridges.
+        /// </summary>
+        public static string ProgressExport_AddingBridges {
+            get {
+                return ResourceManager.GetString("ProgressExport_AddingBridges", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Adding child references.
+        /// </summary>
+        public static string ProgressExport_AddingChildReferences {
+            get {
+                return ResourceManager.GetString("ProgressExport_AddingChildReferences", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Processing terminal.
+        /// </summary>
+        public static string ProgressExport_ProcessingTerminal {
+            get {
+                return ResourceManager.GetString("ProgressExport_ProcessingTerminal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Determining bridges.
+        /// </summary>
+        public static string ProgressExport_DeterminingBridges {
+            get {
+                return ResourceManager.GetString("ProgressExport_DeterminingBridges", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Processing bridge {0}, terminal {1}.
+        /// </summary>
+        public static string ProgressExport_ProcessingBridge_Terminal {
+            get {
+                return ResourceManager.GetString("ProgressExport_ProcessingBridge_Terminal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The orientation of the following terminals could not be determined. They are exported as not rotated..
+        /// </summary>
+        public static string FaildToGetIsRotatedMessage {
+            get {
+                return ResourceManager.GetString("FaildToGetIsRotatedMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Warning.
+        /// </summary>
+        public static string Warning {
+            get {
+                return ResourceManager.GetString("Warning", resourceCulture);
+            }
+        }
     }
 }

@@ -6,8 +6,6 @@ using Eplan.EplApi.ApplicationFramework;
 using Eplan.EplApi.Base;
 using Eplan.EplApi.DataModel;
 using Eplan.EplApi.DataModel.E3D;
-using Eplan.EplApi.DataModel.E3D.Mate;
-using Eplan.EplApi.DataModel.E3D.Mate.Enums;
 using Eplan.EplApi.DataModel.EObjects;
 using Eplan.EplApi.HEServices;
 using Telsarel.Interface.WMC.Eplan.Messages;

@@ -14,13 +14,7 @@ using Telsarel.Interface.WMC.Eplan.Models;
 using Telsarel.Interface.WMC.Presentation.Resources;
 
 using Windmill.DataExchange.CAEdex;
-using Windmill.DataExchange.CAEdex.Core;
 
-using Telsarel.Interface.WMC.Eplan.DataExchange;
-using Telsarel.Interface.WMC.Presentation.ViewModel.DataView;
-using Telsarel.Interface.WMC.Presentation.ViewModel;
-using Telsarel.Interface.WMC.Presentation.Services;
-using Telsarel.Interface.WMC.Infrastructure.Log;
 
 using FunctionProperties = Eplan.EplApi.DataModel.Properties.Function;
 using FunctionBaseProperties = Eplan.EplApi.DataModel.Properties.FunctionBase;
@@ -30,7 +24,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
     /// <summary>
     /// Provides extension methods for writing CAEdex
     /// </summary>
-    public class CAEdexHelper
+    public static class CAEdexHelper
     {
         /// <summary>
         /// Exports the specified CAEdex document to a file.
@@ -123,7 +117,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// </summary>
         /// <param name="entry">The entry.</param>
         /// <param name="obj">The object.</param>
-        public static void SetEntryNameParts(CAEdexEntry entry, StorableObject obj)
+        public static void SetEntryNameParts(this CAEdexEntry entry, StorableObject obj)
         {
             IFunctionBase functionBase = null;
 
@@ -145,7 +139,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// </summary>
         /// <param name="function"></param>
         /// <param name="entry"></param>
-        public static void AddFunctionsChildRefs(Function function, CAEdexEntry entry)
+        public static void AddFunctionsChildRefs(this Function function, CAEdexEntry entry)
         {
             if (function == null)
             {
@@ -287,7 +281,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// </summary>
         /// <param name="function3D"></param>
         /// <param name="entry"></param>
-        public static void AddFunction3DChildRefs(Function3D function3D, CAEdexEntry entry)
+        public static void AddFunction3DChildRefs(this Function3D function3D, CAEdexEntry entry)
         {
             var doc = entry.Document;
 
@@ -326,7 +320,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// </summary>
         /// <param name="terminalEntry">Current terminal structuring entry</param>
         /// <param name="f3D">F3D of terminalEntry</param>
-        public static void AddTerminalNumber(CAEdexEntry terminalEntry, Function3D f3D)
+        public static void AddTerminalNumber(this CAEdexEntry terminalEntry, Function3D f3D)
         {
             if (f3D.FunctionDefinition.FunctionCategory == FunctionCategory.Structuring &&
                 f3D.FunctionDefinition.Group == 1 && f3D.FunctionDefinition.Id == 3 /*terminal strip*/)
@@ -359,7 +353,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// </summary>
         /// <param name="terminalEntry">Current terminal structuring entry</param>
         /// <param name="terminal">Terminal of terminalEntry</param>
-        public static void AddTerminalNumber(CAEdexEntry terminalEntry, Terminal terminal)
+        public static void AddTerminalNumber(this CAEdexEntry terminalEntry, Terminal terminal)
         {
             string terminalNumber = string.Empty;
 
@@ -392,7 +386,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// <param name="articleReference">The article reference.</param>
         /// <returns></returns>
         /// <exception cref="BaseException">Die Artikelnummer hat keine Gültige Produktgruppe. Vorgang abgebrochen</exception>
-        public static EntryType GetEntryTypeFromProductGroup(ArticleReference articleReference)
+        public static EntryType GetEntryTypeFromProductGroup(this ArticleReference articleReference)
         {
             var article = articleReference.Article;
             // For example 2D terminal
@@ -515,7 +509,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
         /// </summary>
         /// <param name="entry"></param>
         /// <param name="article"></param>
-        public static void SetMarkerAttributes(CAEdexEntry entry, ArticleReference article)
+        public static void SetMarkerAttributes(this CAEdexEntry entry, ArticleReference article)
         {
             foreach (var marker in MarkerProperty.GetMappings().Reverse())
             {

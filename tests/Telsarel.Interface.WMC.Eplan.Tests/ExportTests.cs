@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Linq;
+using Eplan.EplApi.DataModel;
+using Telsarel.Interface.WMC.Eplan.Actions;
+using Telsarel.Interface.WMC.Eplan.Models;
+using Telsarel.Interface.WMC.Infrastructure;
+using Telsarel.Interface.WMC.Infrastructure.Configuration;
+using Xunit;
+
+namespace Telsarel.Interface.WMC.Eplan.Tests
+{
+    /// <summary>
+    /// The export's rules up to CaedexCreator (J2-J5): CaedexCreator's entries name Media3D types and do not run here.
+    /// </summary>
+    [Collection("host")]
+    public class ExportTests : IDisposable
+    {
+        private readonly IConfigManager _configManager;
+
+        public ExportTests()
+        {
+            HostFixture.Start(new StringWriter());
+            _configManager = ServiceProvider.GetService<IConfigManager>();
+        }
+
+        public void Dispose()
+        {
+            _configManager.LocalConfig.ExchangeDataDirType = 0;
+            _configManager.LocalConfig.DesignerPathType = 0;
+        }
+
+        private static string[] PartsOf(ExportItemsScope scope) =>
+            scope.ArticleReferences.Select(a => ((Function)a.ParentObject).Name + " " + a.PartNr + " x" + a.Count).OrderBy(s => s).ToArray();
+
+        [Fact]
+        public void A_selected_terminal_brings_its_strip_without_zero_amounts_and_with_multiple_amounts_split()
+        {
+            HostFixture.OpenProject("Export.elk", 11);
+            var scope = new ExportItemsScope();
+
+            scope.InitSelection();
+            Assert.Equal(SelectionKind.Device, scope.SelectionKind);
+            Assert.Equal(new[] { "=A1+S1-X1:1 WAGO.2002-1201 x1" }, PartsOf(scope));
+
+            scope.RemoveZeroAmountArticles();
+            scope.ExpandToTerminalStrip();
+            scope.RemoveZeroAmountArticles();
+            scope.SplitMultiAmountArticleReferences();
+            scope.Merge();
+
+            Assert.Equal(new[]
+            {
+                "=A1+S1-X1:1 WAGO.2002-1201 x1",
+                "=A1+S1-X1:2 WAGO.2002-1201 x1",
+                "=A1+S1-X1:2 WAGO.2002-1201 x1",
+                "=A1+S1-X1:2 WAGO.2002-1201 x1",
+            }, PartsOf(scope));
+        }
+
+        [Fact]
+        public void A_selected_project_exports_all_its_article_references()
+        {
+            var project = HostFixture.OpenProject("Export.elk");
+            var scope = new ExportItemsScope();
+
+            scope.InitSelection();
+
+            Assert.Equal(SelectionKind.Project, scope.SelectionKind);
+            Assert.Equal(".schema", scope.EcadTypeValue);
+            Assert.Same(project, scope.Project);
+            Assert.Equal(4, scope.ArticleReferences.Length);
+        }
+
+        [Fact]
+        public void The_export_file_is_in_the_project_folder_or_the_configured_exchange_folder()
+        {
+            var project = HostFixture.OpenProject("Export.elk");
+
+            Assert.Equal(Path.Combine(project.ProjectDirectoryPath, "Export.EplanToWmc"), ActionHelper.GetExportFileName(_configManager));
+
+            _configManager.LocalConfig.ExchangeDataDirType = 1;
+            _configManager.LocalConfig.ExchangeDataDir = "/exchange";
+            Assert.Equal(Path.Combine("/exchange", "Export.EplanToWmc"), ActionHelper.GetExportFileName(_configManager));
+        }
+
+        [Fact]
+        public void The_designer_is_the_configured_one_or_the_default()
+        {
+            _configManager.LocalConfig.DesignerPath = "/opt/designer.exe";
+
+            Assert.EndsWith(Path.Combine("Telsarel", "WMC", "StartWMC.exe"), ActionHelper.GetDesignerPath(_configManager));
+
+            _configManager.LocalConfig.DesignerPathType = 1;
+            Assert.Equal("/opt/designer.exe", ActionHelper.GetDesignerPath(_configManager));
+        }
+    }
+}
