@@ -117,11 +117,19 @@ namespace Eplan.EplApi.ApplicationFramework
         public void SetNumericSetting(string name, int value, int index) => SetStringSetting(name, value.ToString(), index);
     }
 
-    /// <summary>Runs registered actions by name (the host registers them).</summary>
+    /// <summary>
+    /// Runs actions by name: the add-in's (the host registers them) and the few of EPLAN's own that the add-in calls.
+    /// </summary>
     public class CommandLineInterpreter
     {
         private static readonly Dictionary<string, Func<ActionCallingContext, bool>> Actions =
-            new Dictionary<string, Func<ActionCallingContext, bool>>(StringComparer.OrdinalIgnoreCase);
+            new Dictionary<string, Func<ActionCallingContext, bool>>(StringComparer.OrdinalIgnoreCase)
+            {
+                ["XEsUserPropertiesImportAction"] = ImportUserProperties,
+                ["GfDialogManagerShow"] = c => Print("dialog shown", c),
+                ["GfDialogManagerHide"] = c => Print("dialog hidden", c),
+                ["SaveWorkspaceAction"] = c => true,
+            };
 
         public CommandLineInterpreter() { }
 
@@ -131,7 +139,41 @@ namespace Eplan.EplApi.ApplicationFramework
 
         public static IEnumerable<string> RegisteredActions { get { lock (Actions) return Actions.Keys.ToList(); } }
 
-        public bool Execute(string strAction) => Execute(strAction, new ActionCallingContext());
+        /// <summary>A command line: the action's name, then /Name:Value parameters.</summary>
+        public bool Execute(string strAction)
+        {
+            var parts = strAction.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var context = new ActionCallingContext();
+            foreach (var parameter in parts.Skip(1).Where(p => p.StartsWith("/") && p.Contains(":")))
+            {
+                context.AddParameter(parameter.Substring(1, parameter.IndexOf(':') - 1), parameter.Substring(parameter.IndexOf(':') + 1));
+            }
+            return Execute(parts[0], context);
+        }
+
+        private static bool Print(string what, ActionCallingContext context)
+        {
+            string name = null;
+            context.GetParameter("DialogName", ref name);
+            Console.WriteLine($"[EPLAN] {what}: {name}");
+            return true;
+        }
+
+        /// <summary>Adds the user-defined property definitions of the XML file to the project.</summary>
+        private static bool ImportUserProperties(ActionCallingContext context)
+        {
+            string file = null, projectPath = null;
+            context.GetParameter("XMLFile", ref file);
+            context.GetParameter("Project", ref projectPath);
+            var project = DataModel.ProjectManager.Opened.FirstOrDefault(p => p.ProjectLinkFilePath == projectPath);
+            if (project == null || !global::System.IO.File.Exists(file)) return false;
+            foreach (var property in global::System.Xml.Linq.XDocument.Load(file).Root.Elements("Property"))
+            {
+                DataModel.UserDefinedPropertyDefinition.Create(project, (string)property.Attribute("name"),
+                    (DataModel.PropertyDefinition.PropertyType)Enum.Parse(typeof(DataModel.PropertyDefinition.PropertyType), (string)property.Attribute("type")));
+            }
+            return true;
+        }
 
         public bool Execute(string strAction, ActionCallingContext oContext)
         {

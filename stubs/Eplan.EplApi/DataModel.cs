@@ -339,6 +339,31 @@ namespace Eplan.EplApi.DataModel
 
         public virtual bool CanHaveArticleData => true;
 
+        /// <summary>As EPLAN does, names come from the name parts when they are not set: the device tag from the
+        /// structure parts with the project's separators, the full name from it and the terminal designation.</summary>
+        internal override object GetRaw(object key, int index)
+        {
+            var value = base.GetRaw(key, index);
+            if (value != null || index != 0 || !(key is int id)) return value;
+            switch (id)
+            {
+                case 20003:
+                    var product = string.Concat(new[] { 20016, 20017, 20018 }.Select(p => base.GetRaw(p, 0) as string));
+                    return product.Length > 0 ? product : null;
+                case 20006:
+                    var separators = ((string)Project?.GetRaw(10013, 0) ?? string.Empty).Split('\t');
+                    string Part(int partId, int separator, string fallback) =>
+                        GetRaw(partId, 0) is string s && s.Length > 0 ? (separators.Length > separator ? separators[separator] : fallback) + s : string.Empty;
+                    var tag = Part(1320, 1, "==") + Part(1120, 3, "=") + Part(1420, 5, "++") + Part(1220, 7, "+") + Part(1620, 13, "#") + Part(20003, 15, "-");
+                    return tag.Length > 0 ? tag : null;
+                case 20001:
+                    var deviceTag = GetRaw(20006, 0) as string;
+                    var pin = base.GetRaw(20030, 0) as string;
+                    return string.IsNullOrEmpty(pin) || deviceTag == null ? deviceTag : deviceTag + ":" + pin;
+            }
+            return null;
+        }
+
         public ArticleReference AddArticleReference(string partNr) => AddArticleReference(partNr, "1", 1, true);
 
         public ArticleReference AddArticleReference(string partNr, string variantNr, int count, bool bAddToEnd) =>

@@ -181,7 +181,7 @@ namespace Eplan.EplApi.DataModel
                 {
                     case "int": raw = int.Parse(value.Value, CultureInfo.InvariantCulture); break;
                     case "double": raw = double.Parse(value.Value, CultureInfo.InvariantCulture); break;
-                    case "bool": raw = value.Value == "1" || value.Value == "true"; break;
+                    case "bool": raw = value.Value == "1" || value.Value.Equals("true", StringComparison.OrdinalIgnoreCase); break;
                 }
                 if (!storableObject.Values.TryGetValue(key, out var byIndex)) storableObject.Values[key] = byIndex = new SortedDictionary<int, object>();
                 byIndex[index] = raw;

@@ -69,24 +69,14 @@ namespace Eplan.EplApi.HEServices
         {
             var terminal = project.Add(new Terminal());
             foreach (var value in properties.Set) terminal.SetRaw(value.Key, 0, value.Value);
-            terminal.SetRaw(20001, 0, NameOf(terminal));
-            terminal.SetRaw(20006, 0, NameOf(terminal));
             terminal.SetRaw(20188, 0, "45/1/1");
             terminal.AddArticleReference(partNr, variantNr, 1, true);
-            var strip = project.Objects.OfType<TerminalStrip>().FirstOrDefault(s => s.Name == NameOf(terminal));
+            var strip = project.Objects.OfType<TerminalStrip>().FirstOrDefault(s => s.Name == (string)terminal.GetRaw(20006, 0));
             if (strip != null) terminal.Link("strip", strip);
             return new Function[] { terminal };
         }
 
         public void UpdateDevice(StorableObject device) { }
-
-        /// <summary>The device tag from the name parts: =plant ++functional assignment +location ... -product.</summary>
-        private static string NameOf(StorableObject o)
-        {
-            string Part(int id, string indicator) => o.GetRaw(id, 0) is string s && s.Length > 0 ? indicator + s : string.Empty;
-            return Part(1320, "==") + Part(1120, "=") + Part(1420, "++") + Part(1220, "+") + Part(1620, "#")
-                   + "-" + string.Concat(new[] { 20016, 20017, 20018 }.Select(id => o.GetRaw(id, 0) as string));
-        }
     }
 
     public class Edit
@@ -134,12 +124,13 @@ namespace Eplan.EplApi.HEServices
         {
             foreach (var terminal in project.Objects.OfType<Terminal>().Where(t => t.IsMainTerminal && t.TerminalStrip == null).ToList())
             {
-                var strip = project.Objects.OfType<TerminalStrip>().FirstOrDefault(s => s.Name == terminal.Name);
+                var deviceTag = (string)terminal.GetRaw(20006, 0);
+                var strip = project.Objects.OfType<TerminalStrip>().FirstOrDefault(s => s.Name == deviceTag);
                 if (strip == null)
                 {
                     strip = project.Add(new TerminalStrip());
-                    strip.SetRaw(20001, 0, terminal.Name);
-                    strip.SetRaw(20006, 0, terminal.Name);
+                    strip.SetRaw(20001, 0, deviceTag);
+                    strip.SetRaw(20006, 0, deviceTag);
                 }
                 terminal.Link("strip", strip);
             }

@@ -38,7 +38,17 @@ namespace Eplan.HostRunner
             addInPath = Path.GetFullPath(addInPath);
             new Settings().SetStringSetting(AddInSetting, addInPath, 0);
             var assembly = Assembly.LoadFrom(addInPath);
-            var types = assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract).ToList();
+            Type[] loaded;
+            try
+            {
+                loaded = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                // the WPF windows do not load here (no WPF under Mono)
+                loaded = e.Types.Where(t => t != null).ToArray();
+            }
+            var types = loaded.Where(Loads).Where(t => t.IsClass && !t.IsAbstract).ToList();
 
             foreach (var type in types.Where(t => typeof(IEplAddIn).IsAssignableFrom(t)))
             {
@@ -122,6 +132,19 @@ namespace Eplan.HostRunner
             foreach (var addIn in _addIns) Guarded(() => addIn.OnExit());
         }
 
+        private static bool Loads(Type type)
+        {
+            try
+            {
+                typeof(object).IsAssignableFrom(type);
+                return true;
+            }
+            catch (TypeLoadException)
+            {
+                return false; // a WPF window: no WPF under Mono
+            }
+        }
+
         /// <summary>EPLAN catches what an add-in throws and reports it.</summary>
         private void Guarded(Action call)
         {
@@ -131,7 +154,7 @@ namespace Eplan.HostRunner
             }
             catch (Exception e)
             {
-                _out.WriteLine($"EPLAN: the add-in raised {e.GetType().Name}: {e.Message}");
+                _out.WriteLine($"EPLAN: the add-in raised {e.GetType().Name}: {e.Message}"); if (Environment.GetEnvironmentVariable("HOST_TRACE") != null) _out.WriteLine(e);
             }
         }
 

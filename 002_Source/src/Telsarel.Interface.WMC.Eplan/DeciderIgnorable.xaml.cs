@@ -4,7 +4,7 @@ using Telsarel.Interface.WMC.Presentation.Resources;
 using Eplan.EplApi.Base;
 using Eplan.EplApi.System;
 using MahApps.Metro.Controls;
-using Telsarel.Interface.WMC.Presentation.Enums;
+using Telsarel.Interface.WMC.GUI;
 
 namespace Telsarel.Interface.WMC.Eplan;
 
@@ -17,7 +17,7 @@ public partial class DeciderIgnorable : MetroWindow
 
     public DeciderIgnorable()
     {
-        _assemblyLoaderDummy = ExchangeDataDirectory.Eplan;
+        _assemblyLoaderDummy = ExchangeDataDirectory.Project;
         _assemblyLoaderDummy.ToString();
 
         InitializeComponent();

@@ -21,7 +21,6 @@ using Telsarel.Interface.WMC.Eplan.Messages;
 using Telsarel.Interface.WMC.Infrastructure.Telemetry;
 using Telsarel.Interface.WMC.Presentation.Resources;
 using Windmill.DataExchange.CAEdex;
-using Windmill.DataExchange.CAEdex.Core;
 using Project = Eplan.EplApi.DataModel.Project;
 using Function = Eplan.EplApi.DataModel.Function;
 using Terminal = Eplan.EplApi.DataModel.EObjects.Terminal;
@@ -166,7 +165,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
                 var continueQuestion = string.Format(Translations.Message_ProjectSourceDiffers,
                                                      caEdexDocument.TryGetAttribute(".caeDescription"));
                 
-                var q = new DeciderIgnorable().Decide(continueQuestion, "WMC Import", ContinueDecisionReturn, QuestionIcon);
+                var q = DecideIgnorable(continueQuestion);
 
                 if (q != ContinueDecisionReturn) return false;
             }
@@ -451,6 +450,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
 
                                 if (child.PartNr != telsarelPnChild)
                                 {
+                                    var replacedPartNr = child.PartNr;
                                     child.PartNr = telsarelPnChild;
                                     child.VariantNr = variantNrChild;
                                     child.StoreToObject();
@@ -459,7 +459,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
 
                                     child.SetWmcId(terminalEntryChild.Id);
                                     child.SetWmcChildRefIds(terminalEntryChild.ChildsRefs.Select(c => c.Value.Id));
-                                    AddMessageAffectedFromImport(child, Translations.ImportMessage_PartReplaced);
+                                    AddMessageAffectedFromImport(child, string.Format(Translations.ImportMessage_PartReplaced, replacedPartNr, "{0}"));
 
                                     if (partChild == null) AddMessageImportUnknownPart(child);
                                 }
@@ -596,7 +596,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
 
             if (!FunctionTemplateComparer.PositionsEqualByValues(sourcePart.FunctionTemplatePositions, part.FunctionTemplatePositions))
             {
-                AddMessageAffectedFromImport(articleReference, Translations.ImportMessage_PartCouldNotBeReplaced);
+                AddMessageAffectedFromImport(articleReference, string.Format(Translations.ImportMessage_PartCouldNotBeReplaced, part.PartNr, "{0}"));
                 return;
             }
 
@@ -608,7 +608,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
             new DeviceService().UpdateDevice(articleReference.ParentObject);
                         
             
-            AddMessageAffectedFromImport(articleReference, Translations.ImportMessage_PartReplaced);
+            AddMessageAffectedFromImport(articleReference, string.Format(Translations.ImportMessage_PartReplaced, sourcePart.PartNr, "{0}"));
         }
 
         private bool Has3DPlacement(ArticleReference articleReference)

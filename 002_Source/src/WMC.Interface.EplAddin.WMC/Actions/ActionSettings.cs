@@ -4,6 +4,7 @@ using Telsarel.Interface.WMC.Infrastructure.Telemetry;
 using Telsarel.Interface.WMC.Presentation;
 using Telsarel.Interface.WMC.Presentation.ViewModels;
 using Telsarel.Interface.WMC.Presentation.Views;
+using Telsarel.Interface.WMC.GUI.Forms;
 
 namespace Telsarel.Interface.WMC.Eplan.Actions
 {

@@ -834,5 +834,77 @@ namespace Telsarel.Interface.WMC.Presentation.Resources {
                 return ResourceManager.GetString("Warning", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to WMC Import: the part %1!s! is not in the parts database.
+        /// </summary>
+        public static string ImportUnknownPartMessage {
+            get {
+                return ResourceManager.GetString("ImportUnknownPartMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No project is opened..
+        /// </summary>
+        public static string ImportMessage_NoProjectOpened {
+            get {
+                return ResourceManager.GetString("ImportMessage_NoProjectOpened", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The accessory has no macro: .
+        /// </summary>
+        public static string Accessory_has_no_macro__ {
+            get {
+                return ResourceManager.GetString("Accessory_has_no_macro__", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The accessory&apos;s macro was not found: .
+        /// </summary>
+        public static string Accessory_macro_not_found__ {
+            get {
+                return ResourceManager.GetString("Accessory_macro_not_found__", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mounting point with name {0} not found for {1}.
+        /// </summary>
+        public static string Mounting_point_with_name__0__not_found_for__1_ {
+            get {
+                return ResourceManager.GetString("Mounting_point_with_name__0__not_found_for__1_", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Placing accessories.
+        /// </summary>
+        public static string Placing_accessories {
+            get {
+                return ResourceManager.GetString("Placing_accessories", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Snapping accessory {0} to mounting point {1} is not allowed.
+        /// </summary>
+        public static string Snapping_accessory__0__to_mounting_point__1__not_allowed {
+            get {
+                return ResourceManager.GetString("Snapping_accessory__0__to_mounting_point__1__not_allowed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to User defined handle not found for part .
+        /// </summary>
+        public static string User_defined_handle_not_found_for_part_ {
+            get {
+                return ResourceManager.GetString("User_defined_handle_not_found_for_part_", resourceCulture);
+            }
+        }
     }
 }

@@ -2,7 +2,8 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Windows;
-using Telsarel.Interface.WMC.Localization.Resources;
+using Telsarel.Interface.WMC.Presentation.Resources;
+using Telsarel.Interface.WMC.Presentation.ViewModels;
 
 namespace Telsarel.Interface.WMC.GUI.Forms
 {
@@ -97,6 +98,11 @@ namespace Telsarel.Interface.WMC.GUI.Forms
       SaveAsButton.ToolTip = Translations.SubMenu_exportActionSaveAs;
       cbImportBridges.Content = Translations.Setting_Import_Bridges;
       cbImportMarkers.Content = Translations.Setting_Import_Markers;
+    }
+
+    public SettingsView(SettingsViewModel viewModel) : this()
+    {
+      viewModel.Attach(this);
     }
 
       private void ButtonDesignerPath_OnClick(object sender, RoutedEventArgs e)
