@@ -47,8 +47,8 @@ namespace Eplan.EplApi.DataModel.E3D
 
         public Transformation RelativeTransformationOfMacro => new Transformation
         {
-            OffsetX = (double?)GetRaw(30001, 0) ?? 0,
-            OffsetY = (double?)GetRaw(30002, 0) ?? 0,
+            OffsetX = new PropertyValue(this, 30001, 0).ToDouble(),
+            OffsetY = new PropertyValue(this, 30002, 0).ToDouble(),
         };
 
         public Transformation RelativeTransformation => RelativeTransformationOfMacro;
@@ -68,6 +68,12 @@ namespace Eplan.EplApi.DataModel.E3D
             Mates.FirstOrDefault(m => m.Name == name && !m.IsSource && (!bOnlyFree || m.SnappedBy == null));
 
         public Mate[] GetTargetMates(bool bOnlyFree) => Mates.Where(m => !m.IsSource).ToArray();
+
+        public override void Remove()
+        {
+            foreach (var mate in Parent?.Mates.Where(m => m.SnappedBy == this) ?? Enumerable.Empty<Mate>()) mate.SnappedBy = null;
+            base.Remove();
+        }
     }
 
     public class InstallationSpace : Placement3D

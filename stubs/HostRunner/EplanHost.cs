@@ -89,7 +89,7 @@ namespace Eplan.HostRunner
         {
             var project = ProjectManager.Open(projectPath);
             SelectionSet.HostProject = project;
-            PathInfo.HostMacros = Path.Combine(Path.GetDirectoryName(project.ProjectLinkFilePath), "Macros");
+            PathInfo.HostMacros = Path.GetDirectoryName(project.ProjectLinkFilePath);
             SelectionSet.HostSelection.Clear();
             var numbers = selection?.ToList() ?? new List<int>();
             SelectionSet.HostSelection.AddRange(numbers.Count == 0

@@ -44,15 +44,17 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
         public static Project OpenProject(string name, params int[] selection)
         {
             Start(new StringWriter());
-            var path = CopyData(name, Path.Combine(Home, "projects-" + Guid.NewGuid().ToString("N")));
+            var folder = Path.Combine(Home, "projects-" + Guid.NewGuid().ToString("N"));
+            var path = CopyData(name, folder);
+            CopyData(Path.Combine("Macros", "cover.ema"), folder);
             return _host.Open(path, selection);
         }
 
         /// <summary>Copies a file of the tests' data into the folder; a CAEdex file's source is named as that folder's project.</summary>
         public static string CopyData(string name, string folder)
         {
-            Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name))
                 .Replace("/tmp/wmc-demo/", folder + "/"));
             return path;

@@ -14,10 +14,11 @@ using Telsarel.Interface.WMC.Infrastructure;
 using Telsarel.Interface.WMC.Infrastructure.Configuration;
 using Telsarel.Interface.WMC.Infrastructure.Logging;
 using Component = Eplan.EplApi.DataModel.E3D.Component;
-using Resources = Telsarel.Interface.WMC.Presentation.Resources;
 
 namespace Telsarel.Interface.WMC.Eplan.Actions
 {
+    using Resources = Telsarel.Interface.WMC.Presentation.Resources;
+
     /// <summary>
     /// Place 3D accessory parts (e.g. covering plate or groove plates) of the selected 3D terminals
     /// </summary>
