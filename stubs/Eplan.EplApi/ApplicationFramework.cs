@@ -40,8 +40,6 @@ namespace Eplan.EplApi.ApplicationFramework
             return true;
         }
 
-        public string[] GetParameters() => _parameters.Keys.ToArray();
-
         public ContextParameter GetContextParameter() => _contextParameter;
     }
 
@@ -61,25 +59,20 @@ namespace Eplan.EplApi.ApplicationFramework
     {
         private static readonly List<EventHandler> Handlers = new List<EventHandler>();
 
+        private readonly string _eventName;
+
         public EventHandler(string eventName)
         {
-            SetEvent(eventName);
-        }
-
-        public string EventName { get; private set; }
-
-        public event EplanEventHandler EplanEvent;
-
-        public void SetEvent(string eventName)
-        {
-            EventName = eventName;
+            _eventName = eventName;
             lock (Handlers) Handlers.Add(this);
         }
+
+        public event EplanEventHandler EplanEvent;
 
         public static void Fire(string eventName, IEventParameter parameter = null)
         {
             List<EventHandler> handlers;
-            lock (Handlers) handlers = Handlers.Where(h => h.EventName == eventName).ToList();
+            lock (Handlers) handlers = Handlers.Where(h => h._eventName == eventName).ToList();
             foreach (var handler in handlers) handler.EplanEvent?.Invoke(parameter);
         }
     }
@@ -98,8 +91,6 @@ namespace Eplan.EplApi.ApplicationFramework
             lock (Values) return Values.TryGetValue(name, out var v) && index < v.Count ? v[index] : string.Empty;
         }
 
-        public bool GetBoolSetting(string name, int index) => bool.TryParse(GetStringSetting(name, index), out var b) && b;
-
         public int GetNumericSetting(string name, int index) => int.TryParse(GetStringSetting(name, index), out var i) ? i : 0;
 
         public void SetStringSetting(string name, string value, int index)
@@ -111,10 +102,6 @@ namespace Eplan.EplApi.ApplicationFramework
                 v[index] = value;
             }
         }
-
-        public void SetBoolSetting(string name, bool value, int index) => SetStringSetting(name, value.ToString(), index);
-
-        public void SetNumericSetting(string name, int value, int index) => SetStringSetting(name, value.ToString(), index);
     }
 
     /// <summary>
@@ -136,8 +123,6 @@ namespace Eplan.EplApi.ApplicationFramework
         public CommandLineInterpreter(bool bShowProgress) { }
 
         public static void Register(string name, Func<ActionCallingContext, bool> action) { lock (Actions) Actions[name] = action; }
-
-        public static IEnumerable<string> RegisteredActions { get { lock (Actions) return Actions.Keys.ToList(); } }
 
         /// <summary>A command line: the action's name, then /Name:Value parameters.</summary>
         public bool Execute(string strAction)

@@ -84,8 +84,6 @@ namespace Eplan.EplApi.Base
     /// <summary>An EPLAN message: FixMessage writes it to the system messages.</summary>
     public class BaseException : Exception, IDisposable
     {
-        public static List<string> SystemMessages { get; } = new List<string>();
-
         public BaseException(string message) : this(message, MessageLevel.Message) { }
 
         public BaseException(string message, MessageLevel level) : base(message)
@@ -97,7 +95,6 @@ namespace Eplan.EplApi.Base
 
         public void FixMessage()
         {
-            SystemMessages.Add($"{Level}: {Message}");
             Console.WriteLine($"[System message] {Level}: {Message}");
         }
 

@@ -71,8 +71,6 @@ namespace Eplan.EplApi.DataModel
 
         public bool ToBool() => Raw is bool b ? b : ToString() == "1" || string.Equals(ToString(), "true", StringComparison.OrdinalIgnoreCase);
 
-        public MultiLangString ToMultiLangString() => new MultiLangString(ToString());
-
         public static implicit operator string(PropertyValue value) => value?.ToString();
 
         public static implicit operator int(PropertyValue value) => value.ToInt();
@@ -216,8 +214,6 @@ namespace Eplan.EplApi.DataModel
         public void StoreToObject() { }
 
         public void MakePersistent() { }
-
-        public void LockObject() { }
 
         public virtual void Remove()
         {

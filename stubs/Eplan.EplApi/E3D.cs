@@ -17,8 +17,6 @@ namespace Eplan.EplApi.DataModel.E3D
 
         public double OffsetY { get; set; }
 
-        public double OffsetZ { get; set; }
-
         public double M11 { get; set; } = 1;
 
         public double M21 { get; set; }

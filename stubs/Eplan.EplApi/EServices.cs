@@ -44,22 +44,16 @@ namespace Eplan.EplApi.EServices
 
     public class ProjectMessage : ElectroMessage
     {
-        internal ProjectMessage(int group, int id, string text, StorableObject object1, StorableObject object2, string additionalInfo)
+        internal ProjectMessage(int group, int id, string text, StorableObject object1)
             : base(group, id)
         {
             Text = text;
             Object1 = object1;
-            Object2 = object2;
-            AdditionalInfo = additionalInfo;
         }
 
         public string Text { get; }
 
         public StorableObject Object1 { get; }
-
-        public StorableObject Object2 { get; }
-
-        public string AdditionalInfo { get; }
     }
 
     /// <summary>The message classes registered by the host.</summary>
@@ -85,7 +79,7 @@ namespace Eplan.EplApi.EServices
         public void AddMessage(IMessage.Region region, int messageId, string text, StorableObject object1, bool bAsProjectMessage,
             StorableObject object2, string additionalInfo, short selectionType = 0)
         {
-            Of(_project).Add(new ProjectMessage((int)region, messageId, text, object1, object2, additionalInfo));
+            Of(_project).Add(new ProjectMessage((int)region, messageId, text, object1));
         }
 
         public IEnumerator GetPrjMsgEnumerator() => Of(_project).ToList().GetEnumerator();

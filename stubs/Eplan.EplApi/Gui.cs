@@ -95,7 +95,6 @@ namespace Eplan.EplApi.Gui
             Id = id;
             Text = text;
             ActionCommandLine = actionCommandLine;
-            Icon = icon;
         }
 
         public int Id { get; }
@@ -103,8 +102,6 @@ namespace Eplan.EplApi.Gui
         public string Text { get; }
 
         public string ActionCommandLine { get; }
-
-        public RibbonIcon Icon { get; }
 
         public void Remove() => _group.RemoveCommand(this);
     }

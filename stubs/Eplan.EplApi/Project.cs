@@ -225,7 +225,5 @@ namespace Eplan.EplApi.DataModel
             Opened.Add(project);
             return project;
         }
-
-        public static void CloseAll() => Opened.Clear();
     }
 }

@@ -17,8 +17,6 @@ namespace Eplan.EplApi.System
         /// <summary>Set by the host.</summary>
         public static QuietModes HostQuietMode { get; set; } = QuietModes.NotActive;
 
-        public static bool InOfflineMode => false;
-
         public string Version => HostVersion;
 
         public QuietModes QuietMode

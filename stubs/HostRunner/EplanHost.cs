@@ -154,7 +154,8 @@ namespace Eplan.HostRunner
             }
             catch (Exception e)
             {
-                _out.WriteLine($"EPLAN: the add-in raised {e.GetType().Name}: {e.Message}"); if (Environment.GetEnvironmentVariable("HOST_TRACE") != null) _out.WriteLine(e);
+                _out.WriteLine($"EPLAN: the add-in raised {e.GetType().Name}: {e.Message}");
+                if (Environment.GetEnvironmentVariable("HOST_TRACE") != null) _out.WriteLine(e);
             }
         }
 
