@@ -57,8 +57,6 @@ namespace Eplan.EplApi.DataModel
 
         public bool IsEmpty => Raw == null || Raw as string == string.Empty;
 
-        public PropertyValue this[int index] => new PropertyValue(_owner, _key, index);
-
         public PropertyDefinition Definition => _owner?.Project?.GetDefinition(_key as string) ?? new PropertyDefinition();
 
         public void Set(object value) => _owner.SetRaw(_key, _index, value is PropertyValue p ? p.Raw : value);
@@ -114,8 +112,6 @@ namespace Eplan.EplApi.DataModel
         internal UniversalPropertyList(StorableObject owner) { Owner = owner; }
 
         public PropertyValue this[AnyPropertyId id] => new PropertyValue(Owner, id.AsInt, 0);
-
-        public PropertyValue this[AnyPropertyId id, int index] => new PropertyValue(Owner, id.AsInt, index);
 
         public PropertyValue this[int id] => new PropertyValue(Owner, id, 0);
 

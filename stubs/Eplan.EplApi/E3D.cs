@@ -134,7 +134,7 @@ namespace Eplan.EplApi.DataModel.E3D
 
     public class Drilling : Placement3D
     {
-        public new FunctionDefinition FunctionDefinition => FunctionDefinition.Parse(Project, (string)GetRaw(20188, 0));
+        public FunctionDefinition FunctionDefinition => FunctionDefinition.Parse(Project, (string)GetRaw(20188, 0));
 
         public double Parameter1 { get; }
 

@@ -35,15 +35,14 @@ namespace Eplan.EplApi.ApplicationFramework
         public string XML => HostXml;
     }
 
+    /// <summary>Settings schemes: the stand-in keeps none.</summary>
     public class SchemeSetting
     {
-        private readonly HashSet<string> _schemes = new HashSet<string>();
-
         public void Init(string path) { }
 
-        public bool CheckIfSchemeExists(string name) => _schemes.Contains(name);
+        public bool CheckIfSchemeExists(string name) => false;
 
-        public void RemoveScheme(string name) => _schemes.Remove(name);
+        public void RemoveScheme(string name) { }
     }
 
     /// <summary>The objects handed to an action.</summary>
@@ -59,10 +58,9 @@ namespace Eplan.EplApi.ApplicationFramework
 
 namespace Eplan.EplApi.Base
 {
+    /// <summary>A progress dialog that shows nothing and is never cancelled.</summary>
     public class Progress : IDisposable
     {
-        private bool _canceled;
-
         public Progress(string type) { }
 
         public void SetTitle(string title) { }
@@ -81,7 +79,7 @@ namespace Eplan.EplApi.Base
 
         public void EndPart(bool all) { }
 
-        public bool Canceled() => _canceled;
+        public bool Canceled() => false;
 
         public void Dispose() { }
     }

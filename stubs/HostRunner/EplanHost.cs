@@ -136,7 +136,7 @@ namespace Eplan.HostRunner
         {
             try
             {
-                typeof(object).IsAssignableFrom(type);
+                typeof(object).IsAssignableFrom(type); // sets up the parent classes
                 return true;
             }
             catch (TypeLoadException)

@@ -11,7 +11,8 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
 {
     /// <summary>
     /// The settings (J8): the view model between the local configuration and 005's settings view.
-    /// The view is a WPF window: the tests hand the view model a plain ISettingsView.
+    /// The view is a WPF window: the tests hand the view model a plain ISettingsView. ConfigManager keeps its
+    /// local configuration and its path in static fields: the registered one works on the file these tests name.
     /// </summary>
     [Collection("host")]
     public class SettingsViewModelTests : IDisposable
@@ -33,20 +34,19 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
         }
 
         private readonly string _path = Path.Combine(HostFixture.Home, "settings-" + Guid.NewGuid().ToString("N"), "local.config");
-        private readonly ConfigManager _configManager;
         private int _savedAs;
         private readonly View _view = new View();
 
         public SettingsViewModelTests()
         {
             HostFixture.Start(new StringWriter());
-            _configManager = new ConfigManager(_path);
-            _configManager.ReadLocalConfig();
-            _configManager.LocalConfig.DesignerPath = "/opt/designer.exe";
-            _configManager.LocalConfig.ExchangeDataDir = "/exchange";
-            _configManager.LocalConfig.ExchangeDataDirType = 1;
-            _configManager.WriteLocalConfig();
-            new SettingsViewModel(() => _savedAs++, _configManager).Attach(_view);
+            new ConfigManager(_path).ReadLocalConfig();
+            var configManager = ServiceProvider.GetService<IConfigManager>();
+            configManager.LocalConfig.DesignerPath = "/opt/designer.exe";
+            configManager.LocalConfig.ExchangeDataDir = "/exchange";
+            configManager.LocalConfig.ExchangeDataDirType = 1;
+            configManager.WriteLocalConfig();
+            new SettingsViewModel(() => _savedAs++).Attach(_view);
         }
 
         public void Dispose()

@@ -14,14 +14,9 @@ namespace Telsarel.Interface.WMC.Presentation.ViewModels
     private readonly IConfigManager _configManager;
 
     public SettingsViewModel(Action exportSaveAs)
-      : this(exportSaveAs, ServiceProvider.GetService<IConfigManager>())
-    {
-    }
-
-    public SettingsViewModel(Action exportSaveAs, IConfigManager configManager)
     {
       _exportSaveAs = exportSaveAs;
-      _configManager = configManager;
+      _configManager = ServiceProvider.GetService<IConfigManager>();
     }
 
     /// <summary>
