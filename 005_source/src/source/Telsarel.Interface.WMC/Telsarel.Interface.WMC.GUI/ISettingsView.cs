@@ -12,5 +12,6 @@ namespace Telsarel.Interface.WMC.GUI
     event EventHandler OnSaveAs;
     event EventHandler OnOk;
     event EventHandler OnCancel;
+    void Close();
   }
 }

@@ -20,7 +20,7 @@ namespace Telsarel.Interface.WMC.Presentation.ViewModels
     }
 
     /// <summary>
-    /// Shows the local configuration in the view and handles its OK and save-as.
+    /// Shows the local configuration in the view and handles its OK, cancel and save-as.
     /// </summary>
     public void Attach(ISettingsView view)
     {
@@ -34,12 +34,14 @@ namespace Telsarel.Interface.WMC.Presentation.ViewModels
       view.OnOk += (sender, e) =>
       {
         localConfig.DesignerPath = view.DesignerFilePath;
+        localConfig.DesignerPathType = string.IsNullOrEmpty(view.DesignerFilePath) ? 0 : 1;
         localConfig.ExchangeDataDir = view.ExchangeDataDirectory;
         localConfig.ExchangeDataDirType = (int)view.ExchangeDataDirectoryType;
         localConfig.ImportMarkers = view.ImportMarkers;
         localConfig.ImportBridges = view.ImportBridges;
         _configManager.WriteLocalConfig();
       };
+      view.OnCancel += (sender, e) => view.Close();
       view.OnSaveAs += (sender, e) => _exportSaveAs();
     }
   }
