@@ -30,6 +30,8 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             var terminal = document.AddEntry(EntryType.Terminal);
             var bridge = document.AddEntry(EntryType.Bridge);
             terminal.AddAttribute(".code", "TB-4");
+            terminal.AddAttribute(".position", 1.5f, -2f, 0f);
+            terminal.AddAttribute("", "no name");
             block.AddEntryRef(terminal, "T1");
             block.AddAttribute(".isRotated", true, "T1");
             block.AddAttribute("DEFpattr520813107600", "1", "T1");
@@ -44,6 +46,8 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             var readTerminal = read.Entries.Single(e => e.EntryType == EntryType.Terminal);
             var readBridge = read.Entries.Single(e => e.EntryType == EntryType.Bridge);
             Assert.Equal("TB-4", readTerminal.TryGetCode());
+            Assert.Equal("1.5|||-2|||0", readTerminal.TryGetAttribute(".position"));
+            Assert.Equal("no name", readTerminal.TryGetAttribute(""));
             Assert.True(readBlock.TryGetAttributeBool(".isRotated", "T1"));
             Assert.Null(readBlock.TryGetAttributeBool(".isRotated", "T2"));
             Assert.Equal(new[] { "T1", "B2" }, readBlock.ChildsRefs.Select(c => c.Key));

@@ -51,11 +51,6 @@ namespace Windmill.DataExchange.CAEdex
 
         public void AddAttribute(string attributeName, string attributeValue, string tokenId = null)
         {
-            if (string.IsNullOrEmpty(attributeName))
-            {
-                throw new ArgumentNullException(nameof(attributeName));
-            }
-
             _core.Attribute.Add(new Core.CAEdexEntryAttribute { name = attributeName, value = attributeValue ?? string.Empty, tokenId = tokenId });
         }
 
@@ -71,7 +66,7 @@ namespace Windmill.DataExchange.CAEdex
 
         public void AddAttribute(string attributeName, float x, float y, float z, string tokenId = null)
         {
-            AddAttribute(attributeName, string.Join(" ", new[] { x, y, z }.Select(v => v.ToString(CultureInfo.InvariantCulture))), tokenId);
+            AddAttribute(attributeName, string.Join("|||", new[] { x, y, z }.Select(v => v.ToString(CultureInfo.InvariantCulture))), tokenId);
         }
 
         public string TryGetAttribute(string attributeName)
