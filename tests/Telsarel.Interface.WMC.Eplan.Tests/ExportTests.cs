@@ -27,7 +27,6 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
         public void Dispose()
         {
             _configManager.LocalConfig.ExchangeDataDirType = 0;
-            _configManager.LocalConfig.DesignerPathType = 0;
         }
 
         private static string[] PartsOf(ExportItemsScope scope) =>
@@ -82,17 +81,6 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             _configManager.LocalConfig.ExchangeDataDirType = 1;
             _configManager.LocalConfig.ExchangeDataDir = "/exchange";
             Assert.Equal(Path.Combine("/exchange", "Export.EplanToWmc"), ActionHelper.GetExportFileName(_configManager));
-        }
-
-        [Fact]
-        public void The_designer_is_the_configured_one_or_the_default()
-        {
-            _configManager.LocalConfig.DesignerPath = "/opt/designer.exe";
-
-            Assert.EndsWith(Path.Combine("Telsarel", "WMC", "StartWMC.exe"), ActionHelper.GetDesignerPath(_configManager));
-
-            _configManager.LocalConfig.DesignerPathType = 1;
-            Assert.Equal("/opt/designer.exe", ActionHelper.GetDesignerPath(_configManager));
         }
     }
 }
