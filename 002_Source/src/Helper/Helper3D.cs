@@ -58,7 +58,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer
             {
                 mur = placement.FindTargetMate(MateNames.OldUpperRightMateName, true);
             }
-            if (mbl == null)
+            if (mbl == null || mur == null)
             {
                 return Rect.Empty;
             }

@@ -204,7 +204,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer
                     placement.RemoveWithChildren();
                 }
             }
-            _mountingElements = null;
+            _mountingElements = new List<MountingElementBase>();
             GC.Collect();
             GC.WaitForPendingFinalizers();
         }

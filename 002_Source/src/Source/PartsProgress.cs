@@ -78,7 +78,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Progress
                 {
                     createParts(parts);
                 }
-                else if (parts.Length - 1 == nParts)
+                else if (parts.Length + 1 == nParts)
                 {
                     var tmpParts = new List<double>(parts);
                     tmpParts.Add(100.0 - (parts.Sum(e => e)));
@@ -86,7 +86,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Progress
                 }
                 else
                 {
-                    var tmpParts = new List<double>(parts);
+                    var tmpParts = new List<double>();
 
                     for (int i = 0; i < nParts; i++)
                     {

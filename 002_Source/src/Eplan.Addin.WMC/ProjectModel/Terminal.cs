@@ -149,7 +149,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
 
 		public void ClearSubLevels()
 		{
-			_subLevels.Clear();
+			_subLevels?.Clear();
 		}
 
 		public string GetTerminalSortCode()

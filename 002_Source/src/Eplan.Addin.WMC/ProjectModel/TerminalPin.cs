@@ -24,6 +24,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
 		public TerminalPin(global::Eplan.EplApi.DataModel.Pin pin, string name, ExportInfo exportInfo, bool objectIdFrom3d = false)
 		{
 			_properties.Add(new Property("", "name", pin.Designation));
+			_properties.Add(new Property("", name, pin.ParentFunction.Name));
 			SetObjectid(pin, exportInfo, objectIdFrom3d);
 		}
 
@@ -115,7 +116,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
 			return false;
 		}
 
-		public override int GetHashCode() => base.GetHashCode();
+		public override int GetHashCode() => (Properties.FirstOrDefault(p => p.Name == "name")?.Value?.ToString() ?? "").GetHashCode();
 
 		private void GetLocations(StorableObject function, ExportInfo exportInfo)
 		{

@@ -54,7 +54,13 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
                 return;
             }
 
-            var xmlPath = Path.Combine(GetAddonPath(), "Resources", "PcPr.WMC_Properties.xml");
+            var addonPath = GetAddonPath();
+            if (addonPath == null)
+            {
+                return;
+            }
+
+            var xmlPath = Path.Combine(addonPath, "Resources", "PcPr.WMC_Properties.xml");
             var context = new ActionCallingContext();
             context.AddParameter("XMLFile", xmlPath);
             context.AddParameter("Project", project.ProjectLinkFilePath);

@@ -125,6 +125,9 @@ namespace Telsarel.Interface.TALVIDEX.Eplan.Location
                 var                             node            = new global::Eplan.EplApi.DataModel.ProjectSettingNode(project, nodeName);
                 var                             settingValue    = node.GetStringSetting(@"LastUsedMiscDevices", 0);
                 global::Eplan.EplApi.Base.SettingNode   locationSetting = node.GetSubNode(settingValue).GetSubNode(@"Data<");
+                exportInfo.DeviceTag.IsAvailable = true;
+                exportInfo.DeviceTag.Name        = VarLocations.DeviceTag;
+                exportInfo.DeviceTag.Prefix      = "-";
 
 
                 var functionalAssigmentAssigned = locationSetting.GetNumericSetting("Functional", 0);

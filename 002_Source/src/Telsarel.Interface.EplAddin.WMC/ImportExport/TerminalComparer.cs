@@ -11,7 +11,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
             {
                 return 0;
             }
-            else if (x.IsMainTerminal && y.IsMainTerminal)
+            else if (x.IsMainTerminal == y.IsMainTerminal)
             {
                 return 0;
             }

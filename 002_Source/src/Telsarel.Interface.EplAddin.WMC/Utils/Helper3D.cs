@@ -82,7 +82,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
                 mateB = placement.FindTargetMate(MateNames.UPPER_LEFT, true);
             }
 
-            if (mateA == null)
+            if (mateA == null || mateB == null)
             {
                 return Rect.Empty;
             }
@@ -261,7 +261,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
             var rxv = new List<double>() { Math.Round(bb.SizeX, 2), Math.Round(bb.SizeY, 2), Math.Round(bb.SizeZ, 2) };
             var nn = from n in rxv.GroupBy(x => Math.Round(x, 2)) where n.Count() > 1 select n;
             var rres = from jj in rxv.Except(new List<double>() { Math.Round(size.X, 2), Math.Round(size.Y, 2) }) select jj;
-            if (rxv.Any())
+            if (rres.Any())
             {
                 // the depth is the first value that is neither width nor height
                 size.Z = rres.FirstOrDefault();

@@ -143,8 +143,8 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
             var pm = new ProjectManager {LockProjectByDefault = false};
 
             _currentProject = pm.OpenProjects.FirstOrDefault(p =>
-                p.ProjectDirectoryPath.StartsWith(caEdexDocument.TryGetAttribute(".caeDescription"),
-                    StringComparison.OrdinalIgnoreCase));
+                caEdexDocument.TryGetAttribute(".caeDescription") is string caeDescription &&
+                p.ProjectDirectoryPath.StartsWith(caeDescription, StringComparison.OrdinalIgnoreCase));
 
             if (_currentProject == null)
             {
@@ -154,7 +154,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
 
             if (_currentProject == null)
             {
-                this._notifier.ShowError(Translations.ImportMessage_NoProjectOpened, "WMC Import");
+                this._notifier?.ShowError(Translations.ImportMessage_NoProjectOpened, "WMC Import");
 
                 return false;
             }
@@ -627,7 +627,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
             if (terminal != null) return terminal;
 
             var filter = new FunctionsFilter();
-            var name = GetFullName(terminalEntry);
+            var name = GetFullName(terminalEntry, false);
             var funcPropList = new FunctionBasePropertyList {FUNC_FULLDEVICETAG = name};
             filter.SetFilteredPropertyList(funcPropList);
             var names = terminalEntry.Attributes.Where(a => a.name == ".name").Select(a => a.value);
@@ -637,7 +637,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
 
             if (terminalBlock == null)
             {
-                terminalBlock = functions.FirstOrDefault();
+                terminalBlock = functions.FirstOrDefault(t => names.Contains(t.Properties.FUNC_PINORTERMINALNUMBER.ToString()));
             }
 
             return terminalBlock;
@@ -648,7 +648,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
             var cdot = GetAccordingTerminalEntry(terminalEntry);
             var terminal = GetTerminal(cdot);
 
-            var parentTokenId = cdot.Parents.FirstOrDefault(p => p.EntryType == EntryType.Block);
+            var parentTokenId = cdot?.Parents.FirstOrDefault(p => p.EntryType == EntryType.Block);
 
             var cdotPositionInBlock = GetPositionInBlock(cdot, parentTokenId);
 
@@ -671,7 +671,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
                 terminalStrip = GetTerminalStripByFullName(terminalEntry);
                 if (terminalStrip == null)
                 {
-                    _notifier.ShowError("Previously exported terminal strip definition not found in project.", "WMC Import");
+                    _notifier?.ShowError("Previously exported terminal strip definition not found in project.", "WMC Import");
                     return null;
                 }
             }
@@ -1147,7 +1147,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
         {
             var objIdGen = entry.TryGetCaeID();
 
-            if (string.IsNullOrWhiteSpace(objIdGen) || objIdGen.StartsWith(this._currentProjectId))
+            if (string.IsNullOrWhiteSpace(objIdGen) || objIdGen.StartsWith(this._currentProjectId + SPLIT_CHAR_STRING_IDENTIFIER))
             {
                 return objIdGen;
             }

@@ -163,7 +163,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.ModelStructure
     {
       List<MountingRail> toReturn = new List<MountingRail>(this.GetChildren<MountingRail>());
       toReturn.AddRange(GetChildrenRecursively<MountingRail>(_children));
-      return toReturn;
+      return toReturn.Distinct().ToList();
     }
 
     /// <summary>
@@ -212,7 +212,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.ModelStructure
       List<TC> c4 = new List<TC>(toReturn.SelectMany(e => e.GetChildren<TC>()));
       toReturn.AddRange(c4);
 
-      return toReturn;
+      return toReturn.Distinct().ToList();
     }
 
     protected List<DeviceElement> devicesOfMainSurface

@@ -26,7 +26,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.ModelStructure
     {
       get
       {
-        return _priority.Value;
+        return _priority?.Value ?? 0;
       }
     }
 

@@ -198,7 +198,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
             var macroPath = PathMap.SubstitutePath(macroProperty);
             if (!Path.IsPathRooted(macroPath))
             {
-                macroPath = Path.Combine(new PathInfo().Macros, macroProperty);
+                macroPath = Path.Combine(new PathInfo().Macros, macroPath);
             }
 
             if (!File.Exists(macroPath))
@@ -215,7 +215,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
         private bool HandleExistingAccessory(Component component, ArticleReference accessoryPart, string mateName)
         {
             var existingAccessoryPart = component.Children.OfType<Component>().FirstOrDefault(c =>
-                !string.IsNullOrWhiteSpace(c.ArticleReferences[0].GetChildRefTokenId()) &&
+                !string.IsNullOrWhiteSpace(c.ArticleReferences.FirstOrDefault()?.GetChildRefTokenId()) &&
                 c.ArticleReferences[0].GetChildRefTokenId() == mateName);
 
             if (existingAccessoryPart == null)
@@ -286,7 +286,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
         private void RemoveObsoleteAccessories(Component component, Terminal terminal)
         {
             var childless3DArtRefs =
-                component.Children.OfType<Component>().Select(x => x.ArticleReferences[0]).ToArray();
+                component.Children.OfType<Component>().Where(x => x.ArticleReferences.Length > 0).Select(x => x.ArticleReferences[0]).ToArray();
 
             foreach (var artRef in childless3DArtRefs)
             {

@@ -68,7 +68,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.EplanStructure
 
         public virtual Rect DimentionAccordingSurface(MountingSurfaceBase surface)
         {
-            return surface != null ? Helper3D.Get2DParentRelated(surface.InternalElement<Placement3D>()) : Helper3D.Get2DParentRelated(_element);
+            return surface != null ? Helper3D.Get2DParentRelated(_element, surface.InternalElement<Placement3D>()) : Helper3D.Get2DParentRelated(_element);
         }
 
         public TC InternalElement<TC>() where TC : class

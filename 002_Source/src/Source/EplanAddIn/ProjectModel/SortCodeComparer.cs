@@ -13,7 +13,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
         {
             var xprop = P8Utils.GetProperty(x, Var.TerminalSortCodePropertyNr);
             var yprop = P8Utils.GetProperty(y, Var.TerminalSortCodePropertyNr);
-            return xprop.CompareTo(yprop);
+            return new Utils.SemiNumericComparer().Compare(xprop, yprop);
         }
     }
 }

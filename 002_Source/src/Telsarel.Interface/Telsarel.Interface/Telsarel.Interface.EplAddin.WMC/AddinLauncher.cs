@@ -227,6 +227,11 @@ namespace Telsarel.Interface.WMC.Eplan
                                                 errors++;
                                             }
                                         }
+                                        else
+                                        {
+                                            _notifier.LogError(string.Format(Translations.Import3D_addParttoDb, article_no));
+                                            errors++;
+                                        }
                                     }
                                 }
                             }
@@ -311,7 +316,8 @@ namespace Telsarel.Interface.WMC.Eplan
         private void AddAccessories(List<XmlBasePart3DModel> parts, Placement3D placement3D)
         {
             var function3D = (Function3D)placement3D;
-            var function = _functions2D.Find(f => f.Name.Equals(function3D.Name));
+            var function = _functions2D.Find(f => f.Name.Equals(function3D.Name))
+                           ?? new DMObjectsFinder(_project).GetFunctions(null).FirstOrDefault(f => f.Name.Equals(function3D.Name));
             if (function != null)
             {
                 try
@@ -494,6 +500,7 @@ namespace Telsarel.Interface.WMC.Eplan
         public int RunImportTerminalsFromFile(XmlProjectModel.XmlProject xmlProject, bool gui = true)
         {
             var initialErrorCount = new SysMessagesCollection(0, MessageLevel.Error).Count;
+            _errorCounter = 0;
             var xmlRails = xmlProject.TerminalStrips.GetElements();
             var terminals = xmlRails.SelectMany(railXml => railXml.Terminals.GetElements()).ToList();
             var unplacedTerminalStrips = new List<KeyValuePair<string, List<PartInfo>>>();
@@ -688,7 +695,7 @@ namespace Telsarel.Interface.WMC.Eplan
             else
             {
                 var newEtname = GetTerminalName(xmlTerminal, strip, exportInfo).Trim('+', '-');
-                if (xmlTerminal.Parts.GetElements().OrderBy((p) => p.PartNumber).FirstOrDefault() is var xmlPart && xmlPart != null && MdbHelper.GetInstance.CheckIPartExistInMdbDatabase(xmlPart.PartNumber))
+                if (xmlTerminal.Parts.GetElements().FirstOrDefault(p => p.Position == "1") is var xmlPart && xmlPart != null && MdbHelper.GetInstance.CheckIPartExistInMdbDatabase(xmlPart.PartNumber))
                 {
                     var functions = CreateTerminal(xmlTerminal, newEtname, xmlPart.PartNumber, _project);
                     if (functions.Find(f => f is global::Eplan.EplApi.DataModel.EObjects.Terminal) is global::Eplan.EplApi.DataModel.EObjects.Terminal createdEplanTerminal)
@@ -700,7 +707,6 @@ namespace Telsarel.Interface.WMC.Eplan
                     else
                     {
                         var message = string.Format(Translations.Import_creatingUnplacedDeviceError, xmlPart.PartNumber);
-                        GenerateMessage(message, MessageLevel.Error);
                         _errorCounter++;
                         _notifier.LogError(message);
                         GenerateMessage(message, MessageLevel.Error);
@@ -709,6 +715,11 @@ namespace Telsarel.Interface.WMC.Eplan
                 else
                 {
                     var terminal = CreateTerminalFromSymbol(_project, newEtname, GetNewPartNumbersToPositions(xmlTerminal.Parts));
+                    if (terminal == null)
+                    {
+                        _errorCounter++;
+                        return;
+                    }
                     terminal.IsMainTerminal = true;
                     SetTerminalProperties(xmlTerminal, terminal, strip, exportInfo);
                 }
@@ -748,7 +759,7 @@ namespace Telsarel.Interface.WMC.Eplan
 
         private void SetSortingOfPartsOnTerminalStrip(global::Eplan.EplApi.DataModel.EObjects.Terminal eplanTerminal, XmlProjectModel.XmlTerminal xmlTerminal)
         {
-            var parts = xmlTerminal.Parts.GetElements().OrderBy(x => x.Position).ToArray();
+            var parts = xmlTerminal.Parts.GetElements().OrderBy(x => int.TryParse(x.Position, out var position) ? position : int.MaxValue).ToArray();
             if(parts.Length == 0)
             {
                 return;
@@ -757,7 +768,7 @@ namespace Telsarel.Interface.WMC.Eplan
             {
                 AsInt = 20104
             };
-            for (int i = 0; i < eplanTerminal.ArticleReferences.Length; i++)
+            for (int i = 0; i < eplanTerminal.ArticleReferences.Length && i < parts.Length; i++)
             {
                 id.Index = (short)(i + 1);
                 var articleReference = eplanTerminal.ArticleReferences[i];
@@ -853,6 +864,7 @@ namespace Telsarel.Interface.WMC.Eplan
                 _notifier.LogError(e.Message);
                 _notifier.LogError(string.Format(Translations.Import_creatingUnplacedDeviceError, name));
                 GenerateMessage(Translations.Import_terminalStripError, MessageLevel.Error);
+                return null;
             }
 
             return terminal;

@@ -101,6 +101,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
                 catch (Exception e)
                 {
                     _notifier.LogError(e.Message);
+                    throw;
                 }
                 finally
                 {
@@ -220,9 +221,9 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
                         }
                     }
                 }
-                connections.AddRange(connections2D);
-                connections.AddRange(connections3D);
             }
+            connections.AddRange(connections2D);
+            connections.AddRange(connections3D);
             return connections;
         }
 
@@ -293,7 +294,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
                             {
                                 iTerminal = railOf2D.Terminals.FirstOrDefault(a => a.Name == item.name);
                             }
-                            List<Function> functions2D = GetFunctions2DFromPlacement3D(plInfo.Placement);
+                            List<Function> functions2D = GetFunctions2DFromPlacement3D(plInfo.Placement) ?? new List<Function>();
                             int level = P8Utils.GetTerminalLevel(functions2D);
                             item.level = level;
                             item.crossSectionMax = P8Utils.GetMaxWireCrossSection(functions2D.FirstOrDefault());

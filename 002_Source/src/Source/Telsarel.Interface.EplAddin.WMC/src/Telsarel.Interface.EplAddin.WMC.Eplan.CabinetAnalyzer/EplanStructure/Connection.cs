@@ -29,7 +29,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.EplanStructure
 
         public override T GetMergedConnection<T>()
         {
-            return _mergedConnection as T;
+            return _mergedConnection.Value as T;
         }
 
         private System.Windows.Media.Media3D.Point3D TransformCoordinate(string identifier, global::Eplan.EplApi.DataModel.E3D.Plane plane)
@@ -193,7 +193,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.EplanStructure
             get
             {
                 return !string.IsNullOrEmpty(Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Utils.P8Utils.GetProperty(ObjectForProperties, global::Eplan.EplApi.DataModel.Properties.Connection.CONNECTION_BUNDLED_MANUALLY))
-                    && !string.IsNullOrEmpty(Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Utils.P8Utils.GetProperty(ObjectForProperties, global::Eplan.EplApi.DataModel.Properties.Connection.CONNECTION_BUNDLED_PREVIOUSLY));
+                    || !string.IsNullOrEmpty(Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Utils.P8Utils.GetProperty(ObjectForProperties, global::Eplan.EplApi.DataModel.Properties.Connection.CONNECTION_BUNDLED_PREVIOUSLY));
             }
         }
 
