@@ -1,11 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Eplan.EplApi.ApplicationFramework;
 using Eplan.EplApi.DataModel;
 using Telsarel.Interface.WMC.Eplan.Actions;
 using Telsarel.Interface.WMC.Eplan.Models;
 using Telsarel.Interface.WMC.Infrastructure;
 using Telsarel.Interface.WMC.Infrastructure.Configuration;
+using Windmill.DataExchange.CAEdex;
 using Xunit;
 
 namespace Telsarel.Interface.WMC.Eplan.Tests
@@ -55,6 +58,22 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
                 "=A1+S1-X1:2 WAGO.2002-1201 x1",
                 "=A1+S1-X1:2 WAGO.2002-1201 x1",
             }, PartsOf(scope));
+        }
+
+        [Fact]
+        public void Each_run_of_the_action_names_the_add_in_version_once_as_the_files_author()
+        {
+            HostFixture.OpenProject("Export.elk", 11);
+            var action = new RailConfiguratorInterfaceExport();
+
+            // each run stops at CaedexCreator.CreateEntries (Media3D), after the document is begun
+            Record.Exception(() => action.Execute(new ActionCallingContext()));
+            Record.Exception(() => action.Execute(new ActionCallingContext()));
+
+            const BindingFlags privateField = BindingFlags.NonPublic | BindingFlags.Instance;
+            var creator = typeof(RailConfiguratorInterfaceExport).GetField("_caedexCreator", privateField).GetValue(action);
+            var document = (CAEdexDocument)typeof(CaedexCreator).GetField("_caeDexDocument", privateField).GetValue(creator);
+            Assert.Equal("EplanP8.exe_1.0.0.0", document._core.author);
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Eplan.EplApi.ApplicationFramework;
 using Eplan.EplApi.Base;
 using Eplan.EplApi.DataModel;
@@ -45,6 +48,13 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             return (project, result);
         }
 
+        /// <summary>Changes the project's copy of the configurator's file.</summary>
+        private static void Rewrite(Project project, string oldValue, string newValue)
+        {
+            var file = Path.Combine(Path.GetDirectoryName(project.ProjectLinkFilePath), "Import.WmcToEplan");
+            File.WriteAllText(file, File.ReadAllText(file).Replace(oldValue, newValue));
+        }
+
         private static string[] PartsOf(Project project, string terminalName) =>
             new DMObjectsFinder(project).GetFunctions(null).Where(f => f.Name == terminalName)
                 .SelectMany(f => f.ArticleReferences).Select(a => a.PartNr).ToArray();
@@ -79,6 +89,45 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             var endPlates = new DMObjectsFinder(project).GetFunctions(null).SelectMany(f => f.ArticleReferences)
                 .Where(a => a.PartNr == "WAGO.2002-991").Select(a => ((Function)a.ParentObject).Name);
             Assert.Equal(new[] { "=A1+S1-X1:1", "=A1+S1-X1:2" }, endPlates);
+
+            // not rotated, the end plate before the first terminal has no terminal beside it and is left out
+            var (unrotated, result) = Import(p => Rewrite(p, "value=\"true\" tokenId=\"T0\"", "value=\"false\" tokenId=\"T0\""));
+            Assert.True(result);
+            Assert.Equal(new[] { "=A1+S1-X1:2" }, new DMObjectsFinder(unrotated).GetFunctions(null).SelectMany(f => f.ArticleReferences)
+                .Where(a => a.PartNr == "WAGO.2002-991").Select(a => ((Function)a.ParentObject).Name));
+        }
+
+        [Fact]
+        public void Terminals_are_found_by_a_cae_id_of_another_project_and_without_one_by_their_name()
+        {
+            // 77/.. begins with the open project's 7 but names another project
+            var (project, _) = Import(p => Rewrite(p, "\"99/", "\"77/"));
+            Assert.Contains("1 Automatic replacement: Part WAGO.2002-1201 was replaced with part WAGO.2002-1204.", Messages(project));
+
+            // without its CAE id the terminal =A1+S1-X1:2 is the project's, not a new one
+            (project, _) = Import(p => Rewrite(p, "<Attribute name=\".caeId\" value=\"99/22\" />", ""));
+            Assert.Single(new DMObjectsFinder(project).GetFunctions(null).OfType<Terminal>(), t => t.Name == "=A1+S1-X1:2");
+        }
+
+        [Fact]
+        public void Without_the_add_ins_folder_in_its_setting_the_user_properties_are_defined_as_they_are_set()
+        {
+            const string setting = "STATION.AF.ApiModules.GalvitecConfiguratorInterface";
+            var values = (IDictionary)typeof(Settings).GetField("Values", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var saved = values[setting];
+            values[setting] = new List<string>();
+            try
+            {
+                var (project, result) = Import();
+
+                Assert.True(result);
+                var marker = new DMObjectsFinder(project).GetFunctions(null).SelectMany(f => f.ArticleReferences).Single(a => a.PartNr == "WAGO.2009-999");
+                Assert.Equal("X1:1", marker.Properties["Galvitec.ArticleRef.MarkerText"].ToString());
+            }
+            finally
+            {
+                values[setting] = saved;
+            }
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
         {
             ServiceProvider.GetService<IAppInsightsManager>().TrackEvent("ActionExportStarted");
 
-            _authoringCaeSource += "_" + Assembly.GetExecutingAssembly().GetName().Version;
+            var authoringCaeSource = _authoringCaeSource + "_" + Assembly.GetExecutingAssembly().GetName().Version;
             try
             {
                 _notifier = ServiceProvider.GetService<INotifier>();
@@ -73,7 +73,7 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
                 ExportItemsScope.InitSelection();
             }
 
-            _caedexCreator.Init(ExportItemsScope.Project.ProjectName, _authoringCaeSource);
+            _caedexCreator.Init(ExportItemsScope.Project.ProjectName, authoringCaeSource);
             _caedexCreator.AddDocumentAttributes(ExportItemsScope.EcadTypeValue, ExportItemsScope.Project);
 
             ExportItemsScope.RemoveZeroAmountArticles();
