@@ -55,6 +55,8 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             Assert.Equal(new[] { readBlock }, readTerminal.Parents);
             Assert.Equal(new[] { readBlock, readTerminal }, readBridge.Parents);
             Assert.Equal("1", CAEdexTier.GetTiers(readBlock).Single().Tier);
+
+            Assert.Empty(SaveAndRead(new CAEdexDocument("Project", "Tester")).Entries);
         }
 
         [Fact]

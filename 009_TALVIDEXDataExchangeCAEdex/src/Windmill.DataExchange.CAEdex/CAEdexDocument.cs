@@ -73,6 +73,13 @@ namespace Windmill.DataExchange.CAEdex
             {
                 stream.Seek(0, SeekOrigin.Begin);
             }
+            else
+            {
+                var seekableStream = new MemoryStream();
+                stream.CopyTo(seekableStream);
+                seekableStream.Position = 0;
+                stream = seekableStream;
+            }
 
             Stream gzipOrSameStream = null;
             if (IsGzip(stream))
@@ -111,7 +118,7 @@ namespace Windmill.DataExchange.CAEdex
                 }
 
             }
-            _maxId = _core.Entry.Max(a => a.id);
+            _maxId = _core.Entry.Select(a => a.id).DefaultIfEmpty().Max();
 
             bool IsGzip(Stream s)
             {

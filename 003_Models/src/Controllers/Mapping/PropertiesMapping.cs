@@ -59,7 +59,11 @@ namespace Telsarel.Interface.WMC.Application.Mapping
         {
             foreach (var partGroup in _partCategoryMappingList)
             {
-                return partGroup.Value;
+                if (Equals(genericProductGroup, partGroup.Key.Item1) && Equals(productGroup, partGroup.Key.Item2) &&
+                    Equals(productSubgroup, partGroup.Key.Item3))
+                {
+                    return partGroup.Value;
+                }
             }
             return null;
         }
@@ -93,7 +97,7 @@ namespace Telsarel.Interface.WMC.Application.Mapping
 
         private string ToRegexPattern(string filter)
         {
-            return string.Format("^{0}$", filter.Replace("*", ".+"));
+            return string.Format("^{0}$", Regex.Escape(filter).Replace("\\*", ".*"));
         }
 
         /// <summary>

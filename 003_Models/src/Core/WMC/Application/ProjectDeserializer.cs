@@ -500,7 +500,10 @@ namespace Telsarel.Interface.WMC.Application
                     case XmlNodeType.Element:
                         if (xmlReader.Name == "Parts")
                         {
-                            ReadXml(xmlDevice.Parts, xmlReader);
+                            if (!xmlReader.IsEmptyElement)
+                            {
+                                ReadXml(xmlDevice.Parts, xmlReader);
+                            }
                         }
 
                         else
@@ -531,7 +534,10 @@ namespace Telsarel.Interface.WMC.Application
                     case XmlNodeType.Element:
                         if (xmlReader.Name == "Parts")
                         {
-                            ReadXml(xmlDorsadexDevice.Parts, xmlReader);
+                            if (!xmlReader.IsEmptyElement)
+                            {
+                                ReadXml(xmlDorsadexDevice.Parts, xmlReader);
+                            }
                         }
 
                         else
