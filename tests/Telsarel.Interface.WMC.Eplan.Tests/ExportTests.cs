@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Eplan.EplApi.ApplicationFramework;
 using Eplan.EplApi.DataModel;
+using Eplan.EplApi.HEServices;
 using Telsarel.Interface.WMC.Eplan.Actions;
 using Telsarel.Interface.WMC.Eplan.Models;
 using Telsarel.Interface.WMC.Infrastructure;
@@ -74,6 +75,16 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
             var creator = typeof(RailConfiguratorInterfaceExport).GetField("_caedexCreator", privateField).GetValue(action);
             var document = (CAEdexDocument)typeof(CaedexCreator).GetField("_caeDexDocument", privateField).GetValue(creator);
             Assert.Equal("EplanP8.exe_1.0.0.0", document._core.author);
+        }
+
+        [Fact]
+        public void Without_an_open_project_the_export_actions_end_with_false()
+        {
+            HostFixture.Start(new StringWriter());
+            SelectionSet.HostProject = null;
+
+            Assert.False(new CommandLineInterpreter().Execute("RailConfiguratorInterfaceExportStartApp", new ActionCallingContext()));
+            Assert.False(new CommandLineInterpreter().Execute("RailConfiguratorInterfaceExport", new ActionCallingContext()));
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Progress
         {
             if (_steps > _currSteps)
             {
-                _progressCommands.Step(_steps - _currSteps, this);
+                _progressCommands?.Step(_steps - _currSteps, this);
             }
 
             if (_parent != null)

@@ -73,6 +73,21 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
                 ExportItemsScope.InitSelection();
             }
 
+            if (ExportItemsScope.Project == null)
+            {
+                ExportItemsScope = null;
+                new Decider().Decide(
+                    EnumDecisionType.eOkDecision,
+                    Resources_Translations.DialogMessage_NothingSelected,
+                    "WMC Export",
+                    EnumDecisionReturn.eOK,
+                    EnumDecisionReturn.eOK,
+                    "",
+                    false,
+                    EnumDecisionIcon.eERROR);
+                return false;
+            }
+
             _caedexCreator.Init(ExportItemsScope.Project.ProjectName, authoringCaeSource);
             _caedexCreator.AddDocumentAttributes(ExportItemsScope.EcadTypeValue, ExportItemsScope.Project);
 

@@ -18,6 +18,11 @@ namespace Telsarel.Interface.WMC.Eplan.Actions
       };
 
       Project currentProject = selectionSet.GetCurrentProject(false);
+      if (currentProject == null)
+      {
+        return null;
+      }
+
       string fileName = currentProject.ProjectName + Var.ExportFileExtension;
 
       string directoryPath;
