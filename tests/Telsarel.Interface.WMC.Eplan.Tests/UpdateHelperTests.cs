@@ -68,9 +68,15 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
         }
 
         [Fact]
-        public void An_unreachable_note_is_no_update()
+        public void An_unreachable_or_unreadable_note_is_no_update()
         {
             ServiceProvider.GetService<IConfigManager>().LocalConfig.UpdateNoteUrl = new Uri(Path.Combine(_folder, "missing.xml")).AbsoluteUri;
+
+            Assert.Null(new UpdateHelper().CheckUpdate());
+
+            // an error page in place of the note
+            File.WriteAllText(Path.Combine(_folder, "error.html"), "<html><body>502 Bad Gateway</body></html>");
+            ServiceProvider.GetService<IConfigManager>().LocalConfig.UpdateNoteUrl = new Uri(Path.Combine(_folder, "error.html")).AbsoluteUri;
 
             Assert.Null(new UpdateHelper().CheckUpdate());
         }

@@ -54,7 +54,8 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
 
             using (StringReader reader = new StringReader(versionXml))
             {
-                var updateInformation = (VersionInfo)serializer.Deserialize(reader);
+                VersionInfo updateInformation;
+                try { updateInformation = (VersionInfo)serializer.Deserialize(reader); } catch (InvalidOperationException) { return null; }
                 result.DownloadUrl = Array.Find(updateInformation.DownloadUrl, downloadUrl => downloadUrl.lang == "default").Value;
 
                 var curCulture = CultureInfo.CurrentCulture.ToString();
@@ -100,6 +101,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
                 return updateAvail;
 
             }
+            _webClient.Dispose();
             return null;
         }
 
@@ -120,9 +122,11 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
                     ServiceProvider.GetService<IAppInsightsManager>().TrackEvent("UpdateDecisionYes");
                     ProcessStartInfo startInfo = new ProcessStartInfo();
                     startInfo.FileName = updateAvail.MsiPath;
-                    Process process = new Process();
-                    process.StartInfo = startInfo;
-                    process.Start();
+                    using (Process process = new Process())
+                    {
+                        process.StartInfo = startInfo;
+                        process.Start();
+                    }
                 }
                 else
                 {
