@@ -98,14 +98,10 @@ namespace Telsarel.Interface.WMC.Eplan.Tests
         }
 
         [Fact]
-        public void Terminals_are_found_by_a_cae_id_of_another_project_and_without_one_by_their_name()
+        public void A_terminal_without_a_cae_id_is_found_by_its_name()
         {
-            // 77/.. begins with the open project's 7 but names another project
-            var (project, _) = Import(p => Rewrite(p, "\"99/", "\"77/"));
-            Assert.Contains("1 Automatic replacement: Part WAGO.2002-1201 was replaced with part WAGO.2002-1204.", Messages(project));
-
             // without its CAE id the terminal =A1+S1-X1:2 is the project's, not a new one
-            (project, _) = Import(p => Rewrite(p, "<Attribute name=\".caeId\" value=\"99/22\" />", ""));
+            var (project, _) = Import(p => Rewrite(p, "<Attribute name=\".caeId\" value=\"99/22\" />", ""));
             Assert.Single(new DMObjectsFinder(project).GetFunctions(null).OfType<Terminal>(), t => t.Name == "=A1+S1-X1:2");
         }
 

@@ -60,9 +60,12 @@ namespace Telsarel.Interface.WMC.Infrastructure
 		/// <param name="service">The service itself</param>
 		public static void RegisterService ( Type type, object service )
 		{
-			if ( !Services.ContainsKey ( type ) )
+			lock ( SyncRoot )
 			{
-				Services.Add ( type, service );
+				if ( !Services.ContainsKey ( type ) )
+				{
+					Services.Add ( type, service );
+				}
 			}
 		}
 
@@ -73,7 +76,10 @@ namespace Telsarel.Interface.WMC.Infrastructure
 		/// <returns>Instance to the service provider</returns>
 		public static T GetService<T> () where T : IService
 		{
-			return ( T ) Services[typeof ( T )];
+			lock ( SyncRoot )
+			{
+				return ( T ) Services[typeof ( T )];
+			}
 		}
 
 		/// <summary>
@@ -83,12 +89,15 @@ namespace Telsarel.Interface.WMC.Infrastructure
 		/// <returns>Instance to the service provider</returns>
 		public static object GetService ( Type serviceType )
 		{
-			if ( !Services.ContainsKey ( serviceType ) )
+			lock ( SyncRoot )
 			{
-				return null;
-			}
+				if ( !Services.ContainsKey ( serviceType ) )
+				{
+					return null;
+				}
 
-			return Services[serviceType];
+				return Services[serviceType];
+			}
 		}
 
 		#endregion

@@ -221,7 +221,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Utils
                                 try
                                 {
                                     DateTime parsedDate;
-                                    if (DateTime.TryParseExact(value, "MM/dd/yyyy HH:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
+                                    if (DateTime.TryParseExact(value, "MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
                                     {
                                         props[id] = parsedDate;
                                     }
@@ -304,13 +304,13 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Utils
             var tmpLangListStringArr = tmpLangListString.Split(';');
 
             var tmpLangList = new List<Language>();
-            tmpLangList.Add(Language.LANGUAGE_INDEPENDENT);
 
             foreach (string tmpLang in tmpLangListStringArr)
             {
                 var tmpGetLang = new ISOCode(tmpLang.Trim());
                 tmpLangList.Add(tmpGetLang.GetNumber());
             }
+            tmpLangList.Add(Language.LANGUAGE_INDEPENDENT);
 
             return tmpLangList;
         }

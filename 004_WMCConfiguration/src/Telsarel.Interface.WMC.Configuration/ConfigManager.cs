@@ -45,6 +45,7 @@ namespace Telsarel.Interface.WMC.Configuration
 
         public bool Initialize()
         {
+            XmlValidationData.XmlValidationMessages?.Clear();
             var newLocalConfig = ReadLocalConfig();
             if (newLocalConfig != null)
             {
@@ -142,7 +143,7 @@ namespace Telsarel.Interface.WMC.Configuration
             {
                 var ser = new XmlSerializer(typeof(LocalConfig));
                 var dirPath = Path.GetDirectoryName(_pathToLocalConfig);
-                if (!Directory.Exists(dirPath))
+                if (!string.IsNullOrEmpty(dirPath) && !Directory.Exists(dirPath))
                 {
                     Directory.CreateDirectory(dirPath);
                 }

@@ -138,6 +138,6 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
     internal class TerminalDistinctComparer : IEqualityComparer<Terminal>
     {
         public bool Equals(Terminal x, Terminal y) => (x.Properties.FUNC_DEVICETAG_FULL.IsEmpty == false ? x.Properties.FUNC_DEVICETAG_FULL : null) == (y.Properties.FUNC_DEVICETAG_FULL.IsEmpty == false ? y.Properties.FUNC_DEVICETAG_FULL : null) && (x.Properties.FUNC_TERMINALLEVEL.IsEmpty == false ? P8Utils.GetProperty(x, Properties.Function.FUNC_TERMINALLEVEL) : null) == (y.Properties.FUNC_TERMINALLEVEL.IsEmpty == false ? P8Utils.GetProperty(y, Properties.Function.FUNC_TERMINALLEVEL) : null) && TerminalHelper.GetTerminalPosition(x) == TerminalHelper.GetTerminalPosition(y);
-        public int GetHashCode(Terminal obj) => obj.Name.GetHashCode() ^ (obj.Properties.FUNC_TERMINALLEVEL.IsEmpty == false ? P8Utils.GetProperty(obj, Properties.Function.FUNC_TERMINALLEVEL).GetHashCode() : 0) ^ TerminalHelper.GetTerminalPosition(obj).GetHashCode();
+        public int GetHashCode(Terminal obj) => (obj.Properties.FUNC_DEVICETAG_FULL.IsEmpty == false ? obj.Properties.FUNC_DEVICETAG_FULL.ToString() : "").GetHashCode() ^ (obj.Properties.FUNC_TERMINALLEVEL.IsEmpty == false ? P8Utils.GetProperty(obj, Properties.Function.FUNC_TERMINALLEVEL).GetHashCode() : 0) ^ TerminalHelper.GetTerminalPosition(obj).ToString().GetHashCode();
     }
 }

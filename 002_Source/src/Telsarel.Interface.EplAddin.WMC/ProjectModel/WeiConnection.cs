@@ -274,7 +274,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Pins.Concat<object>(Properties).Aggregate(17, (hash, item) => hash * 31 + item.GetHashCode());
         }
 
         private static readonly INotifier _notifier = ServiceProvider.GetService<INotifier>();

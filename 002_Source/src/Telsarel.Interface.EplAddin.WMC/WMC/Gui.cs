@@ -71,7 +71,7 @@ namespace Telsarel.Interface.WMC.Eplan
                     return false;
                 }
             }
-            return false;
+            return true;
         }
 
         public static void RemoveToolbar(string toolbarName)

@@ -124,7 +124,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.ModelStructure
         {
             get
             {
-                return OriginalCentreX - Width / 2;
+                return OriginalCentreX - OriginalWidth / 2;
             }
         }
 

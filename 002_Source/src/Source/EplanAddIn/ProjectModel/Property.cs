@@ -25,7 +25,7 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (EplName + "\0" + Name + "\0" + Value).GetHashCode();
         }
 
         public void UpdateValue(string newValue)

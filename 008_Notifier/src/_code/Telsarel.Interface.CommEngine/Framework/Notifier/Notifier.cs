@@ -250,7 +250,9 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
         {
 
             return MessageBox.Show(message, caption,
-                MessageBoxButtons.OKCancel);
+                MessageBoxButtons.OKCancel,
+                MessageBoxIcon.None,
+                defaultResult == DialogResult.Cancel ? MessageBoxDefaultButton.Button2 : MessageBoxDefaultButton.Button1);
         }
 
         /// <summary>
@@ -261,7 +263,8 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
 
             return MessageBox.Show(message, caption,
                 MessageBoxButtons.YesNo,
-                MessageBoxIcon.Question);
+                MessageBoxIcon.Question,
+                defaultResult == DialogResult.No ? MessageBoxDefaultButton.Button2 : MessageBoxDefaultButton.Button1);
         }
 
         /// <summary>
@@ -777,9 +780,9 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
                 Threshold = Level.All
             };
 
-            appender.ActivateOptions();
             appender.MaximumFileSize = "1MB";
             appender.RollingStyle = RollingFileAppender.RollingMode.Size;
+            appender.ActivateOptions();
 
             SaveThreshold(appender);
 

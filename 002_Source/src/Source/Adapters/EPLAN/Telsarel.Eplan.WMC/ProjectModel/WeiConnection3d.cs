@@ -289,6 +289,6 @@ namespace Telsarel.Interface.WMC.Eplan.ProjectModel
         /// GetHashCode method for resolving the warning.
         /// </summary>
         /// <returns>Hash code</returns>
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => Pins.Concat<object>(Properties).Aggregate(17, (hash, item) => hash * 31 + item.GetHashCode());
     }
 }
