@@ -695,7 +695,7 @@ namespace Telsarel.Interface.WMC.Eplan
             else
             {
                 var newEtname = GetTerminalName(xmlTerminal, strip, exportInfo).Trim('+', '-');
-                if (xmlTerminal.Parts.GetElements().FirstOrDefault(p => p.Position == "1") is var xmlPart && xmlPart != null && MdbHelper.GetInstance.CheckIPartExistInMdbDatabase(xmlPart.PartNumber))
+                if (xmlTerminal.Parts.GetElements().OrderBy((p) => int.TryParse(p.Position, out var position) ? position : int.MaxValue).FirstOrDefault() is var xmlPart && xmlPart != null && MdbHelper.GetInstance.CheckIPartExistInMdbDatabase(xmlPart.PartNumber))
                 {
                     var functions = CreateTerminal(xmlTerminal, newEtname, xmlPart.PartNumber, _project);
                     if (functions.Find(f => f is global::Eplan.EplApi.DataModel.EObjects.Terminal) is global::Eplan.EplApi.DataModel.EObjects.Terminal createdEplanTerminal)
