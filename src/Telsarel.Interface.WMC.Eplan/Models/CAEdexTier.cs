@@ -32,7 +32,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
         {
             List<CAEdexTier> CAEdexTiers = new List<CAEdexTier>();
 
-            var attributeTreeLevelAttr = entry.Attributes.Where(a => a.name == "DEFpattr520813107600"); // Attributes with "Tag" (Tree level) are used for grouping
+            var attributeTreeLevelAttr = entry.Attributes.Where(a => a.name == Windmill.DataExchange.CAEdex.AttributeNames.Tier); // Attributes with "Tag" (Tree level) are used for grouping
             foreach (var attribute in attributeTreeLevelAttr)
             {
                 // Check if the tier is already present

@@ -127,7 +127,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                                 }
 
                                 railChildEntry.AddEntryRef(entry, railChildEntryRefId);
-                                railChildEntry.AddAttribute("DEFpattr520813107600", tier.ToString(), railChildEntryRefId);
+                                railChildEntry.AddAttribute(AttributeNames.Tier, tier.ToString(), railChildEntryRefId);
                             }
                         }
 
@@ -145,7 +145,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                             {
                                 railTransformation = railMate.Transformation;
                             }
-                            else if (function3D.Parent.Properties.FUNC_CATEGORY_GROUP_ID.ToString() == "15102/2/2")
+                            else if (function3D.Parent.Properties.FUNC_CATEGORY_GROUP_ID.ToString() == FDIdentifiers.MountingRail)
                             {
                                 //handle strain relief terminals, we use the rotation information from the line mate to the target rail. should work in most cases, if not please add expressions here
                                 Mate mate = function3D.Parent.GetTargetMates(false).FirstOrDefault(m => m is LineMate);
@@ -189,7 +189,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
 
                 if (!string.IsNullOrWhiteSpace(layer))
                 {
-                    entry.AddAttribute("DEFpattr4048933848239", layer);
+                    entry.AddAttribute(AttributeNames.EplanFunction, layer);
                 }
 
                 progress?.EndPart();
@@ -271,7 +271,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                     var unitParser = new UnitParser();
                     var param = new ParserParameter { Group = UnitGroup.Cable };   // UnitParser does not know what prefix like "AWG" means, so we must provide additionalk info
                     unitParser.Set(layer3DConn, param);
-                    entry.AddAttribute("DEFA395_1002965.NOMINAL", (float)unitParser.GetValue());
+                    entry.AddAttribute(AttributeNamesExt.TerminalCrossSection, (float)unitParser.GetValue());
                 }
 
                 if (functionBase is Function3D placement3D)
@@ -298,7 +298,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
 
                 if (!string.IsNullOrWhiteSpace(layer))
                 {
-                    entry.AddAttribute("DEFpattr4048933848239", layer);
+                    entry.AddAttribute(AttributeNames.EplanFunction, layer);
                 }
 
                 progress?.EndPart();
@@ -358,7 +358,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                         }
                     }
 
-                    railEntry.AddAttribute(".zeroPositionRail", zeroDistance);
+                    railEntry.AddAttribute(AttributeNamesExt.ZeroPositionRail, zeroDistance);
                 }
 
                 foreach (var drilling in drillingPattern.OrderBy(d => d.RelativeTransformation.OffsetX)
@@ -377,18 +377,18 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                     switch (drilling.FunctionDefinition.Id)
                     {
                         case 2:
-                            holeType = ".threadHole";
+                            holeType = AttributeNamesExt.ThreadHole;
                             hole2Value = drilling.Parameter1;
                             break;
                         case 1:
-                            holeType = ".drillHole";
+                            holeType = AttributeNamesExt.DrillHole;
                             hole2Value = drilling.Parameter1;
                             break;
                         case 3:
                         case 4:
                         case 5:
                         case 6:
-                            holeType = ".drillHole";
+                            holeType = AttributeNamesExt.DrillHole;
                             hole2Value = drilling.Parameter2;
                             break;
                     }
@@ -804,7 +804,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                             }
 
                             var tier = TerminalLevelHelper.GetCaeDexTier(singleTerminal);
-                            singleTermEntry.AddAttribute("DEFpattr520813107600", tier, guid);
+                            singleTermEntry.AddAttribute(AttributeNames.Tier, tier, guid);
                             singleTermEntry.AddEntryRef(bridgeEntry, guid);
                         }
                         else
@@ -855,7 +855,7 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                             }
 
                             var tier = TerminalLevelHelper.GetCaeDexTier(singleTerminal);
-                            singleTermEntry.AddAttribute("DEFpattr520813107600", tier, guid);
+                            singleTermEntry.AddAttribute(AttributeNames.Tier, tier, guid);
                             singleTermEntry.AddEntryRef(bridgeEntry, guid);
                         }
 

@@ -65,8 +65,8 @@ namespace Telsarel.Interface.WMC.Eplan.Models
                     GenericDevices = selectionSet.SelectionRecursive.OfType<IArticleUser>().Where(obj => !obj.ArticleReferences.Any() && obj.CanHaveArticleData).ToArray();
                     break;
                 case SelectionKind.Installationspace:
-                    ArticleReferences = selectionSet.SelectionRecursive.OfType<Function3D>().Where(p => !p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).IsEmpty && p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).ToString() == "15102/2/2").SelectMany(iss => iss.ArticleReferences).ToArray();
-                    GenericDevices = selectionSet.SelectionRecursive.OfType<Function3D>().Where(p => !p.ArticleReferences.Any() && p.CanHaveArticleData && !p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).IsEmpty && p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).ToString() == "15102/2/2").ToArray();
+                    ArticleReferences = selectionSet.SelectionRecursive.OfType<Function3D>().Where(p => !p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).IsEmpty && p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).ToString() == FDIdentifiers.MountingRail).SelectMany(iss => iss.ArticleReferences).ToArray();
+                    GenericDevices = selectionSet.SelectionRecursive.OfType<Function3D>().Where(p => !p.ArticleReferences.Any() && p.CanHaveArticleData && !p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).IsEmpty && p.GetSafePropertyValue(Properties.Function.FUNC_DEFINITION__DESIGNATION).ToString() == FDIdentifiers.MountingRail).ToArray();
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -17,7 +17,7 @@ namespace Telsarel.Interface.WMC.Eplan.Ribbon
         public void OnEplanMainEnd(IEventParameter iEventParameter)
         {
             ServiceProvider.GetService<IAppInsightsManager>().TrackEvent("Exit");
-            ((System.IDisposable)ServiceProvider.GetService<IAppInsightsManager>()).Dispose();
+            ServiceProvider.GetService<IAppInsightsManager>().Dispose();
             RibbonManager.RemoveRibbon();
         }
     }

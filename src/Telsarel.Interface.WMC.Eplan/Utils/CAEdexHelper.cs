@@ -344,7 +344,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
                     terminalEntry.AddAttribute(".name", terminalNumber, terminalId);
                 }
 
-                terminalEntry.AddAttribute("DEFpattr520813107600", tier, terminalId);
+                terminalEntry.AddAttribute(AttributeNames.Tier, tier, terminalId);
             }
         }
 
@@ -376,7 +376,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
 
             var tier = TerminalLevelHelper.GetCaeDexTier(terminal);
             var terminalId = System.Guid.NewGuid().ToString();
-            terminalEntry.AddAttribute("DEFpattr520813107600", tier, terminalId);
+            terminalEntry.AddAttribute(AttributeNames.Tier, tier, terminalId);
             terminalEntry.AddAttribute(".name", terminalNumber, terminalId);
         }
 
@@ -466,7 +466,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
                 return EntryType.Unknown;
             }
 
-            if (genericDevice3D.GetSafePropertyValue((AnyPropertyId)(FunctionProperties)20188) == "15102/2/2")
+            if (genericDevice3D.GetSafePropertyValue(FunctionProperties.FUNC_DEFINITION__DESIGNATION) == FDIdentifiers.MountingRail)
             {
                 return EntryType.StructuringFunc;
             }
@@ -490,7 +490,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
             }
 
             var functionDefinitionId = $"{(int)functionDefinition.FunctionCategory}/{functionDefinition.Group}/{functionDefinition.Id}";
-            if(functionDefinitionId == "15102/2/2")
+            if(functionDefinitionId == FDIdentifiers.MountingRail)
             {
                 return EntryType.StructuringFunc;
             }
@@ -524,7 +524,7 @@ namespace Telsarel.Interface.WMC.Eplan.Utils
 
                 if (!string.IsNullOrEmpty(markerValue))
                 {
-                    entry.AddAttribute(marker.Key, (string)markerValue, "MP_01.01");
+                    entry.AddAttribute(marker.Key, markerValue, "MP_01.01");
                 }
             }
         }
