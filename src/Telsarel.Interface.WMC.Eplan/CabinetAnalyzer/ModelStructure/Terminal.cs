@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using WMC.DataExchange.Interfaces.Base;
-using Mm = System.Math;
 using Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.Interfaces;
 using Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.LazyLoading;
 using Eplan.EplApi.DataModel;
@@ -40,7 +39,7 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.ModelStructure
             var first = OriginalCentreX + (Width - WidthWithoutSubelements / 2);
             var second = dev.OriginalCentreX - dev.WidthWithoutSubelements / 2;
             return (dev is Terminal) && nameIdentyfying.Equals((dev as Terminal).nameIdentyfying) &&
-                   Mm.Abs(first - second) < dev.WidthWithoutSubelements;
+                   System.Math.Abs(first - second) < dev.WidthWithoutSubelements;
         }
 
         public override double OriginalX
@@ -51,12 +50,12 @@ namespace Telsarel.Interface.WMC.Eplan.CabinetAnalyzer.ModelStructure
 
         public override bool IsMyNeighbourLeft(DeviceElement dev)
         {
-            return Mm.Abs(OriginalX - (dev.OriginalX + dev.Width)) < 5;
+            return System.Math.Abs(OriginalX - (dev.OriginalX + dev.Width)) < 5;
         }
 
         public override bool IsMyNeighbourRight(DeviceElement dev)
         {
-            return Mm.Abs(OriginalX + Width - dev.OriginalX) < 5;
+            return System.Math.Abs(OriginalX + Width - dev.OriginalX) < 5;
         }
 
         public override DeviceElement FirstElementFromGroup
