@@ -13,6 +13,6 @@ namespace Telsarel.Interface.WMC.Infrastructure.Configuration
 		LocalConfig LocalConfig { get; }
 		bool WriteGlobalConfig(IGlobalConfig globalConfig);
 		bool WriteLocalConfig();
-		bool WriteLocalConfig(LocalConfig globalConfig);
+		bool WriteLocalConfig(LocalConfig localConfig);
 	}
 }
