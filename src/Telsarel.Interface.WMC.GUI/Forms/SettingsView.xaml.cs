@@ -89,7 +89,7 @@ namespace Telsarel.Interface.WMC.GUI.Forms
       InitializeComponent();
 
       Title = Translations.Form_settingForm;
-      label1.Header = Translations.Label_designerPath;
+      gbDesignerPath.Header = Translations.Label_designerPath;
       gbDataDir.Header = Translations.GroupBox_Name;
       radioButtonExchangeDataProjectDir.Content = Translations.Radio_exchangeDirP8;
       radioButtonExchangeDataUserDir.Content = Translations.Radio_userExchangeDir;
