@@ -6,10 +6,9 @@ namespace Telsarel.Interface.WMC.Localization
     {
         public static void Init()
         {
-            System.Type t = typeof(TranslationManager);
             Action<Type> TranslationManagerInit = _ => { };
 
-            TranslationManagerInit.Invoke(t);
+            TranslationManagerInit.Invoke(typeof(TranslationManager));
         }
     }
 }
