@@ -20,7 +20,7 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
         private static bool _notifyLog;
         private const  string DefaultFileAppendersName = "FileAppender";
         private const string DefaultConsoleAppendersName = "ConsoleAppender";
-        private const string DefaultTraceAppandersName = "TraceAppender";
+        private const string DefaultTraceAppendersName = "TraceAppender";
 
         private const string DefaultLogFileName = "mppi.log";
         private const string DefaultLogFileNameExt = ".log";
@@ -47,7 +47,7 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
         public void Init()
         {
             AddConsoleAppender(DefaultConsoleAppenderName, DefaultLayout);
-            AddTraceAppender(DefaultTraceAppanderName, DefaultLayout);
+            AddTraceAppender(DefaultTraceAppenderName, DefaultLayout);
             AddFileAppender(DefaultFileAppenderName, true, GetLogFilePath(), DefaultLayout);
         }
 
@@ -93,7 +93,7 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
         /// <summary>
         /// gets the default name for the trace writing appenders.
         /// </summary>
-        public static string DefaultTraceAppanderName => DefaultTraceAppandersName;
+        public static string DefaultTraceAppenderName => DefaultTraceAppendersName;
 
         /// <summary>
         /// gets or sets the flag, whether messages shall be shown or not
@@ -469,14 +469,14 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
         /// <param name="layout">the layout for the log messages</param>
         public static void AddTraceAppender(string appenderName, string layout)
         {
-            AddAppender(CreateTraceAppander(appenderName, layout));
+            AddAppender(CreateTraceAppender(appenderName, layout));
         }
 
         /// <summary>
         /// activates an appender
         /// </summary>
         /// <param name="appenderName">the name of the existing appender to be activated</param>
-        public static void ActiveteAppender(string appenderName)
+        public static void ActivateAppender(string appenderName)
         {
             var appender = GetAppender(appenderName) as AppenderSkeleton;
 
@@ -812,7 +812,7 @@ namespace Telsarel.Interface.WMC.Infrastructure.Logging
         /// <summary>
         /// creates a trace appender
         /// </summary>
-        private static TraceAppender CreateTraceAppander(string appenderName, string layout)
+        private static TraceAppender CreateTraceAppender(string appenderName, string layout)
         {
             var appender = new TraceAppender
             {
