@@ -1,46 +1,46 @@
-using EplanWrapper = Eplan.EplApi.MasterData.MDPartsDatabaseItem;
+using Eplan.EplApi.MasterData;
 using Telsarel.Interface.WMC.Application.Models;
 
 namespace Telsarel.Interface.WMC.Eplan.Models
 {
     internal class ProductGroupSettingItem : IProductGroupSettingItem
     {
-        public ProductGroupSettingItem(EplanWrapper.Enums.ProductGroup productGroup)
+        public ProductGroupSettingItem(MDPartsDatabaseItem.Enums.ProductGroup productGroup)
         {
             ProductGroup = productGroup;
             ProductGroupId = (int)productGroup;
-            Name = EplanWrapper.GetProductGroupName(productGroup);
+            Name = MDPartsDatabaseItem.GetProductGroupName(productGroup);
         }
 
-        public EplanWrapper.Enums.ProductGroup ProductGroup { get; set; }
+        public MDPartsDatabaseItem.Enums.ProductGroup ProductGroup { get; set; }
         public int ProductGroupId { get; set; }
         public string Name { get; set; }
     }
 
     internal class ProductSubGroupSettingItem : IProductGroupSettingItem
     {
-        public ProductSubGroupSettingItem(EplanWrapper.Enums.ProductSubGroup productSubGroup)
+        public ProductSubGroupSettingItem(MDPartsDatabaseItem.Enums.ProductSubGroup productSubGroup)
         {
             ProductSubGroup = productSubGroup;
             ProductGroupId = (int)productSubGroup;
-            Name = EplanWrapper.GetProductSubGroupName(productSubGroup);
+            Name = MDPartsDatabaseItem.GetProductSubGroupName(productSubGroup);
         }
 
-        public EplanWrapper.Enums.ProductSubGroup ProductSubGroup { get; set; }
+        public MDPartsDatabaseItem.Enums.ProductSubGroup ProductSubGroup { get; set; }
         public int ProductGroupId { get; set; }
         public string Name { get; set; }
     }
 
     internal class ProductTopGroupSettingItem : IProductGroupSettingItem
     {
-        public ProductTopGroupSettingItem(EplanWrapper.Enums.ProductTopGroup productTopGroup)
+        public ProductTopGroupSettingItem(MDPartsDatabaseItem.Enums.ProductTopGroup productTopGroup)
         {
             ProductTopGroup = productTopGroup;
             ProductGroupId = (int)productTopGroup;
-            Name = EplanWrapper.GetProductTopGroupName(productTopGroup);
+            Name = MDPartsDatabaseItem.GetProductTopGroupName(productTopGroup);
         }
 
-        public EplanWrapper.Enums.ProductTopGroup ProductTopGroup { get; set; }
+        public MDPartsDatabaseItem.Enums.ProductTopGroup ProductTopGroup { get; set; }
         public int ProductGroupId { get; set; }
         public string Name { get; set; }
     }

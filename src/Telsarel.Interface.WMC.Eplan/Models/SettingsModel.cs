@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Telsarel.Interface.WMC.Application.Models;
-using EplanWrapper = Eplan.EplApi.MasterData.MDPartsDatabaseItem;
+using Eplan.EplApi.MasterData;
 
 namespace Telsarel.Interface.WMC.Eplan.Models
 {
@@ -13,18 +13,18 @@ namespace Telsarel.Interface.WMC.Eplan.Models
         {
             return new List<IProductGroupSettingItem>
             {
-                new ProductTopGroupSettingItem((EplanWrapper.Enums.ProductTopGroup)0),
-                new ProductTopGroupSettingItem((EplanWrapper.Enums.ProductTopGroup)1),
-                new ProductTopGroupSettingItem((EplanWrapper.Enums.ProductTopGroup)2),
-                new ProductTopGroupSettingItem((EplanWrapper.Enums.ProductTopGroup)3),
-                new ProductTopGroupSettingItem((EplanWrapper.Enums.ProductTopGroup)4)
+                new ProductTopGroupSettingItem((MDPartsDatabaseItem.Enums.ProductTopGroup)0),
+                new ProductTopGroupSettingItem((MDPartsDatabaseItem.Enums.ProductTopGroup)1),
+                new ProductTopGroupSettingItem((MDPartsDatabaseItem.Enums.ProductTopGroup)2),
+                new ProductTopGroupSettingItem((MDPartsDatabaseItem.Enums.ProductTopGroup)3),
+                new ProductTopGroupSettingItem((MDPartsDatabaseItem.Enums.ProductTopGroup)4)
             };
         }
         public List<IProductGroupSettingItem> GetProductGroupSettingItems()
         {
             var items = new List<IProductGroupSettingItem>();
-            foreach (EplanWrapper.Enums.ProductGroup productGroup
-                in EplanWrapper.GetAvailableProductGroups((EplanWrapper.Enums.ProductTopGroup)0))
+            foreach (MDPartsDatabaseItem.Enums.ProductGroup productGroup
+                in MDPartsDatabaseItem.GetAvailableProductGroups((MDPartsDatabaseItem.Enums.ProductTopGroup)0))
             {
                 items.Add(new ProductGroupSettingItem(productGroup));
             }
@@ -36,14 +36,14 @@ namespace Telsarel.Interface.WMC.Eplan.Models
             {
                 return GetProductGroupSettingItems();
             }
-            if (!Enum.IsDefined(typeof(EplanWrapper.Enums.ProductTopGroup), productTopGroup))
+            if (!Enum.IsDefined(typeof(MDPartsDatabaseItem.Enums.ProductTopGroup), productTopGroup))
             {
                 throw new Exception("Unknown Product Top Group id!");
             }
 
             var items = new List<IProductGroupSettingItem>();
-            foreach (EplanWrapper.Enums.ProductGroup productGroup 
-                in EplanWrapper.GetAvailableProductGroups((EplanWrapper.Enums.ProductTopGroup)productTopGroup))
+            foreach (MDPartsDatabaseItem.Enums.ProductGroup productGroup 
+                in MDPartsDatabaseItem.GetAvailableProductGroups((MDPartsDatabaseItem.Enums.ProductTopGroup)productTopGroup))
             {
                 items.Add(new ProductGroupSettingItem(productGroup));
             }
@@ -52,14 +52,14 @@ namespace Telsarel.Interface.WMC.Eplan.Models
 
         public List<IProductGroupSettingItem> GetProductSubGroupSettingItems(int productGroup)
         {
-            if (!Enum.IsDefined(typeof(EplanWrapper.Enums.ProductGroup), productGroup))
+            if (!Enum.IsDefined(typeof(MDPartsDatabaseItem.Enums.ProductGroup), productGroup))
             {
                 throw new Exception("Unknown Product Group id!");
             }
 
             var items = new List<IProductGroupSettingItem>();
-            foreach (EplanWrapper.Enums.ProductSubGroup productSubGroup 
-                in EplanWrapper.GetAvailableProductSubGroups((EplanWrapper.Enums.ProductGroup)productGroup))
+            foreach (MDPartsDatabaseItem.Enums.ProductSubGroup productSubGroup 
+                in MDPartsDatabaseItem.GetAvailableProductSubGroups((MDPartsDatabaseItem.Enums.ProductGroup)productGroup))
             {
                 items.Add(new ProductSubGroupSettingItem(productSubGroup));
             }
